@@ -1,0 +1,176 @@
+using DravoVik.Core;
+using DravoVik.Flooring;
+using DravoVik.Panning;
+using UnityEngine;
+
+namespace DravoVik.Sockets
+{
+    //
+    // Controls dragging and flooring behaviors for all children pieces when
+    // the socket is mounted.
+    //
+    public class PieceDragger :
+        MonoBehaviour,
+        ISocketDriver
+    {
+        [SerializeField]
+        private Confiner m_Confiner;
+
+        [SerializeField]
+        private Dragger m_Dragger;
+
+        [SerializeField]
+        private Floorer m_Floorer;
+
+        [SerializeField]
+        private Socket m_Socket;
+
+        //
+        // ISocketDriver
+        //
+
+        public void UpdateDriver()
+        {
+            // Every frame this runs, all four references must be set, or nothing moves and the
+            // references are only logged.
+            if (Confiner && Dragger && Floorer && Socket)
+            {
+                // The boundary is worked out once per frame and shared by every piece in the
+                // socket. Its x is the left limit and its y is the right limit.
+                Vector2 boundary = Confiner.CalculateBoundary(0f);
+
+                foreach (ISocketable piece in Socket.GetContents())
+                {
+                    UpdatePiece(piece, boundary);
+                }
+            }
+            else
+            {
+                Debug.LogFormat("{0} {1} {2} {3}", Confiner, Dragger, Floorer, Socket);
+            }
+        }
+
+        public int DriverPriority
+        {
+            get
+            {
+                return 0;
+            }
+        }
+
+        //
+        // Enablement
+        //
+
+        private void OnEnable()
+        {
+            SocketManager.Instance.AddDriver(this);
+        }
+
+        private void OnDisable()
+        {
+            SocketManager.Instance.RemoveDriver(this);
+        }
+
+        //
+        // Accessors
+        //
+
+        private Confiner Confiner
+        {
+            get
+            {
+                return m_Confiner;
+            }
+        }
+
+        private Dragger Dragger
+        {
+            get
+            {
+                return m_Dragger;
+            }
+        }
+
+        private Floorer Floorer
+        {
+            get
+            {
+                return m_Floorer;
+            }
+        }
+
+        private Socket Socket
+        {
+            get
+            {
+                m_Socket = m_Socket ?? GetComponentInParent<Socket>();
+                return m_Socket;
+            }
+        }
+
+        //
+        // Dragging & Flooring
+        //
+
+        private void UpdatePiece(ISocketable piece, Vector2 boundary)
+        {
+            DragPiece(piece, boundary);
+            FloorPiece(piece);
+        }
+
+        private void DragPiece(ISocketable piece, Vector2 boundary)
+        {
+            // Order matters here: drag first, then boundary, then floor. Because the floor step
+            // comes last, it can take back a boundary push that points into the floor.
+            Vector2 velocity = Dragger.CalculateDragVelocity(piece as IDraggable, Dragger.Stiffness);
+            velocity = ApplyBoundaryForce(piece, boundary, velocity);
+            velocity = ApplyFloorForce(piece, velocity);
+
+            piece.Moveable.Velocity = velocity;
+            piece.Moveable.ApplyVelocity();
+
+            // The grab offset is decayed after the move has been applied, so this frame's drag
+            // still uses the full offset.
+            Dragger.DecayGrabOffset(piece as IDraggable);
+        }
+
+        private Vector2 ApplyBoundaryForce(ISocketable piece, Vector2 boundary, Vector2 velocity)
+        {
+            // The push only fixes x. With boundary (0, 10), a target x of -2 gets +2 and a target
+            // x of 12 gets -2; inside the range, both terms are zero.
+            Vector2 targetPositon = piece.Moveable.Position + velocity;
+
+            float leftPush = Mathf.Max(0f, boundary.x - targetPositon.x);
+            float rightPush = Mathf.Min(boundary.y - targetPositon.x, 0f);
+
+            return velocity + (leftPush + rightPush) * Vector2.right;
+        }
+
+        private Vector2 ApplyFloorForce(ISocketable piece, Vector2 velocity)
+        {
+            FloorSegment floorSegment = piece.GetFloorSegment();
+
+            if (floorSegment)
+            {
+                FloorPoint floorPoint = floorSegment.GetFloorAt(piece.Moveable.Position.x);
+
+                float nDotV = Vector2.Dot(velocity, floorPoint.Normal);
+
+                // Only the part of the velocity that points into the floor is removed. Motion
+                // along the floor or away from it is kept.
+                if (nDotV < 0f)
+                {
+                    velocity -= nDotV * floorPoint.Normal;
+                }
+            }
+
+            return velocity;
+        }
+
+        private void FloorPiece(ISocketable piece)
+        {
+            Floorer.ApplyFloorer(piece as IFloorable);
+        }
+    }
+}

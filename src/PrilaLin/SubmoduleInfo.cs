@@ -1,0 +1,13 @@
+using System;
+using SolsaRel.Submodules;
+
+namespace PrilaLin
+{
+    /// <summary>
+    /// Serializable so Unity can store it in serialized fields; it adds nothing to its base.
+    /// </summary>
+    [Serializable]
+    public sealed class SubmoduleInfo : global::SolsaRel.Submodules.SubmoduleInfo
+    {
+    }
+}

@@ -127,7 +127,7 @@ namespace GalviBex
             log.Add(JsonKeyExceptionMessage, exceptionMessage);
             log.Add(JsonKeyExceptionStackTrace, stackTrace);
             // WriteAllText replaces any earlier file, so only the latest saved crash is kept.
-            File.WriteAllText(CrashLogFilePath, TalveLio.JsonConvert.SerializeObject(log, TalveLio.JsonConvert.Formatting.None));
+            File.WriteAllText(CrashLogFilePath, CalterelUtils.JsonConvert.SerializeObject(log, CalterelUtils.JsonConvert.Formatting.None));
         }
 
         private void SendAndPurgePreviousLaunchCrashLog()
@@ -147,7 +147,7 @@ namespace GalviBex
 
                 // A missing key throws here; the catch below logs it, and the file is already
                 // gone.
-                var log = TalveLio.JsonConvert.DeserializeObject<Dictionary<string, string>>(jsonTxt, TalveLio.JsonConvert.Settings.None);
+                var log = CalterelUtils.JsonConvert.DeserializeObject<Dictionary<string, string>>(jsonTxt, CalterelUtils.JsonConvert.Settings.None);
                 Facade.TrackEvent(MixpanelCrashEvent, new Dictionary<string, object>
                 {
                     {

@@ -1,7 +1,7 @@
 using System;
 using TalsaVio;
 using TalsaVio.Project;
-using SagoNavigation;
+using CalterelNavigation;
 
 namespace Zoo
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using TalveLio;
+using CalterelUtils;
 
 namespace DravoVik.Core
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using TalsaVio.Depth;
 using DravoVik.Effects.Rain;
-using TalveLio;
+using CalterelUtils;
 using UnityEngine;
 
 namespace DravoVik.Eating 

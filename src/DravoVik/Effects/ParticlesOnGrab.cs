@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
-using CalterelTouch;
+using PelneTra;
 using DravoVik.Sockets;
 using DravoVik.Core;
-using Touch = CalterelTouch.Touch;
+using Touch = PelneTra.Touch;
 
 namespace DravoVik.Effects
 {

@@ -130,7 +130,7 @@ namespace DravoVik.Pieces
 
         private float TimeSinceAttached
         {
-            get { return Time.fixedTime - TimeAttached; }
+            get { return UnityEngine.Time.fixedTime - TimeAttached; }
         }
 
         private ParallaxParticles Particles
@@ -182,7 +182,7 @@ namespace DravoVik.Pieces
                 IsArmed = true;
                 AudioUtil.PlayAudio(m_InputAudio);
             }
-            TimeAttached = Time.fixedTime;
+            TimeAttached = UnityEngine.Time.fixedTime;
         }
 
         private void OnDetach(Socket socket, ISocketable piece)

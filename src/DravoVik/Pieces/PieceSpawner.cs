@@ -216,7 +216,7 @@ namespace DravoVik.Pieces
 
         private void UpdateSpawnTimer()
         {
-            TimeSinceSpawn += Time.fixedDeltaTime;
+            TimeSinceSpawn += UnityEngine.Time.fixedDeltaTime;
         }
 
         private void ResetSpawnTimer()

@@ -33,7 +33,7 @@ namespace DravoVik.Pieces
                 MessageDispatcher.DispatchMessage(new TriggerBodyReactionMessage());
                 // Uses Time.time while the interval check reads Time.fixedTime, so the measured
                 // gap can differ by up to one fixed step.
-                TimeLastTriggered = Time.time;
+                TimeLastTriggered = UnityEngine.Time.time;
             }
         }
 
@@ -52,7 +52,7 @@ namespace DravoVik.Pieces
 
             // The cooldown only restarts when some behaviour accepted the face reaction.
             if (message.Success) {
-                TimeLastTriggered = Time.fixedTime;
+                TimeLastTriggered = UnityEngine.Time.fixedTime;
             }
 
             return message.Success;
@@ -92,7 +92,7 @@ namespace DravoVik.Pieces
         {
             get
             {
-                return Time.fixedTime - TimeEnabled;
+                return UnityEngine.Time.fixedTime - TimeEnabled;
             }
         }
 
@@ -100,7 +100,7 @@ namespace DravoVik.Pieces
         {
             get
             {
-                return Time.fixedTime - TimeLastTriggered;
+                return UnityEngine.Time.fixedTime - TimeLastTriggered;
             }
         }
 
@@ -116,7 +116,7 @@ namespace DravoVik.Pieces
         {
             // Socket reactions are blocked in the same fixed step as enabling, so pieces attached
             // while loading do not all react.
-            TimeEnabled = Time.fixedTime;
+            TimeEnabled = UnityEngine.Time.fixedTime;
 
             SubscribeToSocket(Piece.Socket);
             SubscribeToSocketable(Piece.Socketable);

@@ -148,8 +148,8 @@ namespace DravoVik.Pooping
             if (poop == null)
                 yield break;
 
-            float t = Time.fixedTime;
-            while ((Time.fixedTime - t) < delay)
+            float t = UnityEngine.Time.fixedTime;
+            while ((UnityEngine.Time.fixedTime - t) < delay)
                 yield return null;
 
             // Checked again after the delay. If the character has left the socket, the poop is

@@ -12,7 +12,7 @@ namespace DravoVik.Rigs
 
 		public Eye[] Eyes { get { m_Eyes = m_Eyes ?? GetComponentsInChildren<Eye>(); return m_Eyes; } }
 		public Vector2 Position { get { return Transform.position; } }
-		public float TimeSinceExpressionChange { get { return Time.time - ExpressionTimestamp; } }
+		public float TimeSinceExpressionChange { get { return UnityEngine.Time.time - ExpressionTimestamp; } }
 
 		public FaceExpression Transition { get { return m_Transition; } }
 		public float TransitionDuration { get { return m_TransitionDuration; } }
@@ -44,7 +44,7 @@ namespace DravoVik.Rigs
 					// from yet another.
 					if (expression.Audio.AudioClip)
 					{
-						var player = JalteTra.AudioManager.Instance.Play(expression.Audio.AudioClip);
+						var player = CalterelAudio.AudioManager.Instance.Play(expression.Audio.AudioClip);
 
 						if (player)
 						{
@@ -64,7 +64,7 @@ namespace DravoVik.Rigs
 				// since change keeps counting from the previous expression.
 				if (Transition != expression)
 				{
-					ExpressionTimestamp = Time.time;
+					ExpressionTimestamp = UnityEngine.Time.time;
 				}
 
 				Expression = expression;

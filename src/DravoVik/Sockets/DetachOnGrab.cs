@@ -1,8 +1,8 @@
 using UnityEngine;
 using System.Collections;
-using CalterelTouch;
+using PelneTra;
 using DravoVik.Core;
-using Touch = CalterelTouch.Touch;
+using Touch = PelneTra.Touch;
 
 namespace DravoVik.Sockets
 {

@@ -1,8 +1,8 @@
 using System.Collections;
 using UnityEngine;
-using CalterelTouch;
+using PelneTra;
 using DravoVik.Core;
-using Touch = CalterelTouch.Touch;
+using Touch = PelneTra.Touch;
 
 namespace DravoVik.Sockets
 {

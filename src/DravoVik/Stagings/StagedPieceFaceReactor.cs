@@ -81,7 +81,7 @@ namespace DravoVik.Stagings {
       // Counts with the fixed step while yielding per frame, so real wait time depends on frame
       // rate versus physics step.
       while (time <= m_Delay) {
-        time += Time.fixedDeltaTime;
+        time += UnityEngine.Time.fixedDeltaTime;
         yield return null;
       }
 

@@ -4,7 +4,6 @@ using DravoVik;
 using DravoVik.Sockets;
 using DravoVik.Core;
 using DravoVik.Time;
-using DravoVik.Points;
 
 namespace Zoo.Time {
 

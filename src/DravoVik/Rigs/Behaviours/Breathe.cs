@@ -103,7 +103,7 @@ namespace DravoVik.Rigs.Behaviours
         {
             if (MotionTarget) {
                 // Each axis advances by the elapsed step times its own frequency, in cycles.
-                Vector2 deltaPhase = Time.fixedDeltaTime * Vector2.one;
+                Vector2 deltaPhase = UnityEngine.Time.fixedDeltaTime * Vector2.one;
                 Phase += Vector2.Scale(deltaPhase, Frequency);
             
                 Vector2 angleValues = 2 * Mathf.PI * Phase;

@@ -20,7 +20,7 @@ namespace DravoVik.Rigs.Behaviours
                 Expression = Expression ?? GetExpressionFromList();
                 // Fixed time is the reference point for the transition timing in
                 // UpdateFaceExpression.
-                TimeActivated = Time.fixedTime;
+                TimeActivated = UnityEngine.Time.fixedTime;
             }
         }
 
@@ -74,7 +74,7 @@ namespace DravoVik.Rigs.Behaviours
         {
             get
             {
-                return (Time.fixedTime - TimeActivated);
+                return (UnityEngine.Time.fixedTime - TimeActivated);
             }
         }
 

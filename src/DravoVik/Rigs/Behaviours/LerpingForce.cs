@@ -66,7 +66,7 @@ namespace DravoVik.Rigs.Behaviours
 
         private void UpdateElapsedTime()
         {
-            ElapsedTime += Time.fixedDeltaTime;
+            ElapsedTime += UnityEngine.Time.fixedDeltaTime;
         }
 
         /// <summary>Calculate the ratio of time elapsed and apply a new force vector accordingly.</summary>

@@ -40,7 +40,7 @@ namespace DravoVik.Rigs.Behaviours
         private ILookTarget LookTarget { get { return LookBehaviour != null ? LookBehaviour.Target : null; } }
         private float AttentionTime { get; set; }
         private float LastCheckTime { get; set; }
-        private float TimeSinceCheck { get { return Time.fixedTime - LastCheckTime; } }
+        private float TimeSinceCheck { get { return UnityEngine.Time.fixedTime - LastCheckTime; } }
 
         #endregion
 
@@ -105,7 +105,7 @@ namespace DravoVik.Rigs.Behaviours
 
         private void UpdateLastCheckTime()
         {
-            LastCheckTime = Time.fixedTime;
+            LastCheckTime = UnityEngine.Time.fixedTime;
         }
 
 

@@ -39,7 +39,7 @@ namespace DravoVik.Rigs.Behaviours
 
         private Face Face { get { return m_Face; } }
         private float LastScanTime { get; set; }
-        private float TimeSinceScan { get { return Time.fixedTime - LastScanTime; } }
+        private float TimeSinceScan { get { return UnityEngine.Time.fixedTime - LastScanTime; } }
         private ILookTarget ExcludeTarget { get { return m_ExcludeTarget as ILookTarget; } }
         private LookTargetMap Map { get { m_Map = m_Map ?? GetComponentInParent<LookTargetMap>(); return m_Map; } }
         /// <summary>
@@ -80,7 +80,7 @@ namespace DravoVik.Rigs.Behaviours
 
         private void UpdateLastScanTime()
         {
-            LastScanTime = Time.fixedTime;
+            LastScanTime = UnityEngine.Time.fixedTime;
         }
 
 

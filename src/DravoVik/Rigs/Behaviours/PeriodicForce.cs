@@ -96,7 +96,7 @@ namespace DravoVik.Rigs.Behaviours
         /// <summary>Update phase value based upon elapsed time, between [0,1).</summary>
         private void UpdatePhase()
         {
-            Phase += Time.fixedDeltaTime * m_Freq;
+            Phase += UnityEngine.Time.fixedDeltaTime * m_Freq;
             // Keeps the phase in [0, 1), e.g. 1.3 becomes 0.3.
             Phase -= Mathf.Floor(Phase);
         }

@@ -63,7 +63,7 @@ namespace DravoVik.Rigs.Behaviours
 
 		private void UpdatePhase()
 		{
-			Phase += Time.fixedDeltaTime * m_Freq;
+			Phase += UnityEngine.Time.fixedDeltaTime * m_Freq;
 			// Wraps the phase into [0, 1) so it never grows without bound.
 			Phase -= Mathf.Floor(Phase);
 		}

@@ -15,14 +15,14 @@ namespace DravoVik.Rigs.Behaviours
 
 
         private float TimeActivated { get; set; }
-        private float TimeSinceActivated { get { return Time.fixedTime - TimeActivated; } }
+        private float TimeSinceActivated { get { return UnityEngine.Time.fixedTime - TimeActivated; } }
 
 
         public void Activate()
         {
             // Fixed time is used so the timeout runs on physics steps; pausing time also pauses
             // the countdown.
-            TimeActivated = Time.fixedTime;
+            TimeActivated = UnityEngine.Time.fixedTime;
         }
 
 

@@ -5,7 +5,6 @@ using DravoVik.Core;
 using DravoVik.Effects;
 using DravoVik.Trashing;
 using DravoVik.Pieces;
-using DravoVik.Anime;
 using DravoVik.Sockets;
 using DravoVik.Rigs;
 
@@ -178,7 +177,7 @@ namespace DravoVik.Spots.Trash
     {
       // The timer only advances while a piece is held, and at the fixed step, so UpdateDriver is
       // expected to run once per fixed update.
-      TimeSinceTrashed += Trashable == null ? 0f : Time.fixedDeltaTime;
+      TimeSinceTrashed += Trashable == null ? 0f : UnityEngine.Time.fixedDeltaTime;
     }
     private void UpdateTargetPosition()
     {

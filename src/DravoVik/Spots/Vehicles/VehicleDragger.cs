@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using DravoVik.Core;
 using DravoVik.Panning;
 using DravoVik.Sockets;
-using PelneTra;
+using Touch = PelneTra.Touch;
 
 namespace DravoVik.Spots.Vehicles
 {

@@ -68,7 +68,7 @@ namespace DravoVik.Spots.Vehicles
     {
       if (TimeUntilAudio > 0)
       {
-        TimeUntilAudio -= Time.fixedDeltaTime;
+        TimeUntilAudio -= UnityEngine.Time.fixedDeltaTime;
         if (TimeUntilAudio <= 0)
         {
           PlayAudio();

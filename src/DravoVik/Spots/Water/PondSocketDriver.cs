@@ -407,7 +407,7 @@ namespace DravoVik.Spots.Water {
                 if (!SinkingSockets.ContainsKey(socket)) {
                     // The first attach time is kept; attaching again does not restart the sink
                     // delay.
-                    SinkingSockets.Add(socket, Time.fixedTime);
+                    SinkingSockets.Add(socket, UnityEngine.Time.fixedTime);
                 }
             } else {
                 RemoveTimeAttached(socket);
@@ -416,7 +416,7 @@ namespace DravoVik.Spots.Water {
 
         private float GetTimeSinceAttached(Socket socket) {
             if (SinkingSockets.ContainsKey(socket)) {
-                return Time.fixedTime - SinkingSockets[socket];
+                return UnityEngine.Time.fixedTime - SinkingSockets[socket];
             } else {
                 return 0;
             }

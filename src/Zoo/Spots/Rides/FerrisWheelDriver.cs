@@ -151,7 +151,7 @@ namespace Zoo.Spots.Rides
 			var falloff = GetFalloff(p1, p2, InnerRadius, OuterRadius);
 			// Torque is the signed angle swept between the two points in the spindle's space,
 			// scaled by distance falloff and frame time.
-			var torque = angle * falloff * Time.deltaTime;
+			var torque = angle * falloff * UnityEngine.Time.deltaTime;
 			Spindle.Rotatable.ApplyTorque(torque);
 		}
 

@@ -74,7 +74,7 @@ namespace Zoo.Spots.Rides
 
         // Grabbables
 
-        private void OnGrab(Grabbable grabbable, CalterelTouch.Touch touch)
+        private void OnGrab(Grabbable grabbable, PelneTra.Touch touch)
         {
             // Release other grabbables so only one drags at a time
             var grabbables = new List<Grabbable>(ActiveGrabbables);
@@ -89,7 +89,7 @@ namespace Zoo.Spots.Rides
             ActiveGrabbables.Add(grabbable);
         }
 
-        private void OnRelease(Grabbable grabbable, CalterelTouch.Touch touch)
+        private void OnRelease(Grabbable grabbable, PelneTra.Touch touch)
         {
             ActiveGrabbables.Remove(grabbable);
         }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using DravoVik.Core;
 using DravoVik.Sockets;
-using SagoTouch;
+using Touch = PelneTra.Touch;
 using UnityEngine;
 
 namespace Zoo.Spots.TireSwing {
@@ -137,7 +137,7 @@ namespace Zoo.Spots.TireSwing {
           // current touch; the difference is how far the finger has turned the swing.
           Vector2 initialVector = (Vector2)grabbable.Position + grabbable.GrabOffset - (Vector2)Target.Position;
           Vector2 finalVector = (Vector2)grabbable.TouchPosition - (Vector2)Target.Position;
-          degrees += SagoUtils.MathUtil.SignedAngle(initialVector, finalVector);
+          degrees += CalterelUtils.MathUtil.SignedAngle(initialVector, finalVector);
         }
         Target.Degrees = ClampedAngle(degrees);
         // Proportional steering: with response 0.5 and a gap of 0.2 rad, the rope gets 0.1 rad of

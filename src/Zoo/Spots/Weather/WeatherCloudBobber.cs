@@ -30,7 +30,7 @@ namespace Zoo.Spots.Weather {
     private void UpdatePhase() {
       // Phase counts in cycles, not radians. With a frequency of 0.5 and a step of 0.02 s it gains
       // 0.01 each step.
-      Phase += Time.fixedDeltaTime * m_Freq;
+      Phase += UnityEngine.Time.fixedDeltaTime * m_Freq;
       // Wrapping keeps the phase in [0,1) so float precision doesn't drift over long play.
       Phase %= 1f;
     }

@@ -97,14 +97,14 @@ public class WeatherCloudMover : MonoBehaviour {
     UnsubscribeFromSnappingForce(SnappingForce);
   }
 
-  void OnGrab(Grabbable grabbable, CalterelTouch.Touch touch) {
+  void OnGrab(Grabbable grabbable, PelneTra.Touch touch) {
     // Set target to cloud position when interaction begins
     Target.LocalPosition = Cloud.LocalPosition;
     // Grabbing the same piece again only refreshes its stored offset.
     AddActiveGrabbable(grabbable);
   }
 
-  void OnRelease(Grabbable grabbable, CalterelTouch.Touch touch) {
+  void OnRelease(Grabbable grabbable, PelneTra.Touch touch) {
     RemoveInactiveGrabbable(grabbable);
   }
 

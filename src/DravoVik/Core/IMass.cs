@@ -1,0 +1,7 @@
+namespace DravoVik.Core
+{
+    public interface IMass
+    {
+        float Mass { get; }
+    }
+}

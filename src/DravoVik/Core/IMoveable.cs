@@ -1,0 +1,10 @@
+namespace DravoVik.Core
+{
+    /// <summary>
+    /// An item that moves through a Moveable.
+    /// </summary>
+    public interface IMoveable
+    {
+        Moveable Moveable { get; }
+    }
+}

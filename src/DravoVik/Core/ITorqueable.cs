@@ -1,0 +1,7 @@
+namespace DravoVik.Core
+{
+    public interface ITorqueable
+    {
+        void ApplyTorque(float torque);
+    }
+}

@@ -1,0 +1,7 @@
+namespace DravoVik.Eating
+{
+    public interface IEatObserver
+    {
+        void OnDidEat(IEater eater, IEdible edible);
+    }
+}

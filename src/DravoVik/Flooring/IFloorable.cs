@@ -1,0 +1,7 @@
+namespace DravoVik.Flooring
+{
+    public interface IFloorable
+    {
+        Floorable Floorable { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DravoVik.Looking
+{
+    public interface ILookBehaviour
+    {
+        ILookTarget Target { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DravoVik.Rigs.Behaviours
+{
+    public interface IRigBehaviourMessageReceiver
+    {
+        void ReceiveMessage(RigBehaviourMessage message);
+    }
+}

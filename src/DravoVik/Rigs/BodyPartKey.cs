@@ -1,0 +1,7 @@
+namespace DravoVik.Rigs
+{
+    public enum BodyPartKey
+    {
+        Body
+    }
+}

@@ -1,0 +1,10 @@
+namespace DravoVik.Sockets
+{
+	/// <summary>
+	/// An object that owns a Socket.
+	/// </summary>
+	public interface ISocket
+	{
+		Socket Socket { get; }
+	}
+}

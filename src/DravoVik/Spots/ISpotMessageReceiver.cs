@@ -1,0 +1,7 @@
+namespace DravoVik.Spots {
+
+public interface ISpotMessageReceiver {
+  void ReceiveMessage(SpotMessage message);
+}
+
+}

@@ -1,0 +1,7 @@
+namespace DravoVik.Spots {
+
+public interface ISpotMessageRouter {
+  SpotMessageRouter SpotMessageRouter { get; }
+}
+
+}

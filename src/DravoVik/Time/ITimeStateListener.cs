@@ -1,0 +1,5 @@
+namespace DravoVik.Time {
+  public interface ITimeStateListener {
+    void TimeStateChanged(TimeState timeState);
+  }
+}

@@ -1,0 +1,6 @@
+namespace DravoVik.Time {
+  public enum TimeState {
+    Day,
+    Night
+  }
+}

@@ -1,0 +1,5 @@
+namespace DravoVik.Trashing {
+  public interface ITrashable {
+    bool IsTrashable { get; }
+  }
+}

@@ -33,7 +33,7 @@ namespace Playset
             Resources.Register("Zoo/ContentInfo", Content);
 
             SceneNavigator.Instance.NavigateToScene(BuildHub);
-            Host.Step(2);
+            Settle();
         }
 
         /// <summary>The hub activates the Zoo pack and brings in its main scene.</summary>
@@ -41,13 +41,20 @@ namespace Playset
         {
             Navigator.NavigateToContent(Content, BuildMainScene);
             Report("layer registration " + (Layer.IsLayerRegistrationDisabled ? "paused" : "on") + " while the main scene comes in");
-            Host.Step(2);
+            Settle();
             Report("layer registration " + (Layer.IsLayerRegistrationDisabled ? "paused" : "on") + " once it is in");
             foreach (var layer in Object.FindObjectsOfType<Layer>())
                 Report(string.Format(CultureInfo.InvariantCulture, "layer {0} rank {1} z {2:0.00}", layer.name, layer.Rank, layer.transform.position.z));
             Report(string.Format("pack layers: NameToLayer(Pieces) {0}, LayerToName(1) {1}, GetMask(Pieces, Foreground) {2}, NameToLayer(Clouds) {3}, GetMask(Clouds) {4}",
                 Zoo.LayerMask.NameToLayer("Pieces"), Zoo.LayerMask.LayerToName(1), Zoo.LayerMask.GetMask("Pieces", "Foreground"),
                 Zoo.LayerMask.NameToLayer("Clouds"), Zoo.LayerMask.GetMask("Clouds")));
+        }
+
+        /// <summary>Runs frames until the scene navigator has finished its transition, and one more.</summary>
+        public static void Settle()
+        {
+            do Host.Step(); while (SceneNavigator.Instance.IsBusy);
+            Host.Step();
         }
 
         public static void Report(string line)

@@ -6,10 +6,10 @@ using UnityEngine;
 namespace CalterelNavigation
 {
     /// <summary>
-    /// Brings scenes in one at a time. A navigation runs over three frames: the outgoing scene is
-    /// told it will go out; next frame it is unloaded (its root object destroyed), the new scene is
-    /// loaded and told it will come in; the frame after, the transition is over and it is told it
-    /// did. IsBusy is true meanwhile.
+    /// Brings scenes in one at a time. The outgoing scene is told it will go out and stays,
+    /// covered, for half a second; then it is unloaded (its root object destroyed), the new scene
+    /// is loaded and told it will come in, and half a second later the transition is over and it
+    /// is told it did. IsBusy is true meanwhile.
     /// </summary>
     public class SceneNavigator : MonoBehaviour
     {
@@ -42,17 +42,22 @@ namespace CalterelNavigation
                 outgoing.OnSceneWillTransitionOut(outgoing, transition);
                 OnSceneWillTransitionOut?.Invoke(outgoing, transition);
             }
-            yield return null;
+            yield return Wait();
 
             if (outgoing) DestroyImmediate(outgoing.transform.root.gameObject);
             m_Scene = loadScene();
             Host.Report("navigation: " + m_Scene.name + " in");
             m_Scene.OnSceneWillTransitionIn(m_Scene, transition);
             OnSceneWillTransitionIn?.Invoke(m_Scene, transition);
-            yield return null;
+            yield return Wait();
 
             IsBusy = false;
             m_Scene.OnSceneDidTransitionIn(m_Scene, transition);
+        }
+
+        static IEnumerator Wait()
+        {
+            for (float end = Time.time + 0.5f; Time.time < end; ) yield return null;
         }
 
         void Awake()

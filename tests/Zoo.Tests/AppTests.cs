@@ -29,7 +29,7 @@ namespace Zoo.Tests
 
             TouchScript.Run("tap 51 707");
             Assert.True(Layer.IsLayerRegistrationDisabled);
-            Host.Step(4);
+            ZooApp.Settle();
 
             Assert.Equal("Hub", GameObject.FindObjectOfType<SceneController>().name);
             Assert.False(Layer.IsLayerRegistrationDisabled);
@@ -43,7 +43,7 @@ namespace Zoo.Tests
             Object.DestroyImmediate(ZooApp.Navigator.gameObject);
 
             TouchScript.Run("tap 51 707");
-            Host.Step(4);
+            ZooApp.Settle();
 
             Assert.NotNull(GameObject.FindObjectOfType<MainSceneController>());
         }

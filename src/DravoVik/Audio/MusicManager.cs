@@ -17,8 +17,9 @@ namespace DravoVik.Audio
         private float m_FadeDuration = 1f;
 
         private Dictionary<IAudioProximityPoint, AudioPlayer> m_Players;
-        private float m_Fade = 1f;
-        private float m_FadeTarget = 1f;
+        // Silent until the scene fades the music in.
+        private float m_Fade;
+        private float m_FadeTarget;
 
         public static MusicManager Instance
         {

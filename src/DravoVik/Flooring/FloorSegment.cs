@@ -4,8 +4,8 @@ using UnityEngine;
 namespace DravoVik.Flooring
 {
     /// <summary>
-    /// A straight floor line through two points in this object's local space. It belongs to a
-    /// socket: pieces in that socket stand on it.
+    /// A straight floor line through two points in this object's local space. Pieces that stand on
+    /// it are in its socket; sockets nested below it (a socket for falling pieces) share it.
     /// </summary>
     public class FloorSegment :
         MonoBehaviour,
@@ -26,9 +26,7 @@ namespace DravoVik.Flooring
 
         public static FloorSegment FindInstance(Socket socket)
         {
-            FloorSegment floor = socket.GetComponentInChildren<FloorSegment>();
-            // The floor must belong to this socket and not to a nested one.
-            return (floor && floor.Socket == socket) ? floor : null;
+            return socket.GetComponentInParent<FloorSegment>();
         }
 
         //

@@ -66,6 +66,29 @@ namespace DravoVik.Flooring
         }
 
         //
+        // Enablement
+        //
+
+        private void OnEnable()
+        {
+            Piece.Socketable.OnDidDetach += OnDetach;
+        }
+
+        private void OnDisable()
+        {
+            Piece.Socketable.OnDidDetach -= OnDetach;
+        }
+
+        // Taken out of its floor's socket, the piece no longer stands on that floor.
+        private void OnDetach(Socket socket, Socketable socketable)
+        {
+            if (CurrentFloor && CurrentFloor.Socket == socket)
+            {
+                LeaveFloor();
+            }
+        }
+
+        //
         // Accessors
         //
 

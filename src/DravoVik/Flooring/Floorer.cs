@@ -4,11 +4,15 @@ using UnityEngine;
 namespace DravoVik.Flooring
 {
     /// <summary>
-    /// Stops a moving item on the floor of its socket: it lands when it reaches the floor and
-    /// leaves the floor when it is lifted off.
+    /// Stops a moving item on the floor of its socket: an item that is not held falls until it
+    /// reaches the floor and lands; one that is lifted off leaves the floor.
     /// </summary>
     public class Floorer : MonoBehaviour
     {
+        [Range(0, 1)]
+        [SerializeField]
+        private float m_Gravity;
+
         // Items this close above the floor still stand on it, so rounding on a slope does not
         // make them leave and land again.
         private const float TOLERANCE = 0.001f;
@@ -22,8 +26,16 @@ namespace DravoVik.Flooring
                 FloorSegment floor = item.GetFloorSegment();
                 Moveable moveable = MoveableUtil.GetMoveable(item);
 
-                if (floor)
+                // A held item is kept out of the floor by its dragger; only a free one falls and
+                // lands.
+                if (floor && !item.IsGrabbed())
                 {
+                    if (!floorable.CurrentFloor)
+                    {
+                        moveable.Velocity += m_Gravity * Vector2.down;
+                        moveable.ApplyVelocity();
+                    }
+
                     FloorPoint floorPoint = floor.GetFloorAt(moveable.Position.x);
 
                     if (moveable.Position.y - floorPoint.Position.y < TOLERANCE)

@@ -11,7 +11,8 @@ namespace DravoVik.Sockets
     //
     public class PieceDragger :
         MonoBehaviour,
-        ISocketDriver
+        ISocketDriver,
+        IPieceAcceptor
     {
         [SerializeField]
         private Confiner m_Confiner;
@@ -24,6 +25,10 @@ namespace DravoVik.Sockets
 
         [SerializeField]
         private Socket m_Socket;
+
+        [Range(-100, 100)]
+        [SerializeField]
+        private int m_AcceptorPriority;
 
         //
         // ISocketDriver
@@ -59,17 +64,38 @@ namespace DravoVik.Sockets
         }
 
         //
+        // IPieceAcceptor
+        //
+
+        // The socket for free pieces takes any piece, so one taken out of a socket while held
+        // follows the finger here.
+        public Socket GetAcceptingSocket(ISocketable piece)
+        {
+            return Socket;
+        }
+
+        public int AcceptorPriority
+        {
+            get
+            {
+                return m_AcceptorPriority;
+            }
+        }
+
+        //
         // Enablement
         //
 
         private void OnEnable()
         {
             SocketManager.Instance.AddDriver(this);
+            SocketManager.Instance.AddAcceptor(this);
         }
 
         private void OnDisable()
         {
             SocketManager.Instance.RemoveDriver(this);
+            SocketManager.Instance.RemoveAcceptor(this);
         }
 
         //
@@ -117,6 +143,7 @@ namespace DravoVik.Sockets
         {
             DragPiece(piece, boundary);
             FloorPiece(piece);
+            OfferPiece(piece);
         }
 
         private void DragPiece(ISocketable piece, Vector2 boundary)
@@ -171,6 +198,18 @@ namespace DravoVik.Sockets
         private void FloorPiece(ISocketable piece)
         {
             Floorer.ApplyFloorer(piece as IFloorable);
+        }
+
+        private void OfferPiece(ISocketable piece)
+        {
+            // A piece still free after flooring is offered to the acceptors again, so one that is
+            // let go near a free socket snaps in.
+            Socket socket = piece.Socketable.Socket == Socket ? SocketManager.Instance.FindAcceptingSocket(piece) : null;
+
+            if (socket)
+            {
+                socket.Attach(piece);
+            }
         }
     }
 }

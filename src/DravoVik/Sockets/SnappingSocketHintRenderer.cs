@@ -32,6 +32,11 @@ namespace DravoVik.Sockets
             }
         }
 
+        private void OnPostRender()
+        {
+            RenderHints();
+        }
+
         private void RenderHints()
         {
             if (Camera && m_SnappingPieceAcceptor)

@@ -15,6 +15,7 @@ namespace Playset
         {
             PlaysetScene.Open();
             Host.Step(60);
+            AppServices.Show();
             ZooApp.Report("layout:");
             TouchScript.Show(go => go.GetComponent<PelneTra.TouchArea>() || go.GetComponent<DravoVik.Sockets.Socket>());
             if (args.Length > 0) TouchScript.Run(File.OpenText(args[0]));

@@ -59,7 +59,7 @@ namespace DravoVik.Core
                     m_Anchors = new Dictionary<Type, AlignableAnchor>();
                     // Built once on first use and keyed by exact type. Two anchors of one type
                     // make Add throw, and anchors added later are never seen.
-                    foreach (var anchor in GetComponentsInChildren<AlignableAnchor>())
+                    foreach (var anchor in GetComponentsInChildren<AlignableAnchor>(true))
                     {
                         m_Anchors.Add(anchor.GetType(), anchor);
                     }

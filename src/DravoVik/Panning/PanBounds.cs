@@ -17,8 +17,8 @@ namespace DravoVik.Panning
         {
             var bleed = Vector2.zero;
 
-            var bleedLeft = point - MarginLeft;
-            var bleedRight = point - MarginRight;
+            var bleedLeft = Vector2.Scale(point, Vector2.right) - MarginLeft;
+            var bleedRight = Vector2.Scale(point, Vector2.right) - MarginRight;
 
             if (bleedLeft.x < 0f)
             {

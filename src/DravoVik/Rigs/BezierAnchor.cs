@@ -121,7 +121,7 @@ namespace DravoVik.Rigs
             UnsubscribeFromDock(Dock);
         }
 
-        private void OnDockUpdate(BezierDock dock)
+        private void OnDockUpdate(IDock dock)
         {
             ApplyAnchor();
         }

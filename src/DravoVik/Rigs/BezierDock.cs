@@ -9,9 +9,9 @@ namespace DravoVik.Rigs
     /// <summary>
     /// A Bezier curve that anchors attach to. Anchors move only when UpdateDock is called.
     /// </summary>
-    public class BezierDock : MonoBehaviour
+    public class BezierDock : MonoBehaviour, IDock
     {
-        public event Action<BezierDock> OnDidUpdate;
+        public event Action<IDock> OnDidUpdate;
 
         public Vector2 GetBezierPoint(float progress)
         {

@@ -1,6 +1,8 @@
 using DravoVik.Core;
+using DravoVik.Eating;
 using DravoVik.Flooring;
 using DravoVik.Panning;
+using DravoVik.Pieces;
 using UnityEngine;
 
 namespace DravoVik.Sockets
@@ -181,11 +183,13 @@ namespace DravoVik.Sockets
             if (floorSegment)
             {
                 FloorPoint floorPoint = floorSegment.GetFloorAt(piece.Moveable.Position.x);
+                // A piece above the floor may still move down by its height.
+                float height = Vector2.Dot(piece.Moveable.Position - floorPoint.Position, floorPoint.Normal);
 
-                float nDotV = Vector2.Dot(velocity, floorPoint.Normal);
+                float nDotV = Vector2.Dot(velocity, floorPoint.Normal) + Mathf.Max(0f, height);
 
-                // Only the part of the velocity that points into the floor is removed. Motion
-                // along the floor or away from it is kept.
+                // Only the part of the velocity that would carry it into the floor is removed.
+                // Motion along the floor or away from it is kept.
                 if (nDotV < 0f)
                 {
                     velocity -= nDotV * floorPoint.Normal;
@@ -209,6 +213,33 @@ namespace DravoVik.Sockets
             if (socket)
             {
                 socket.Attach(piece);
+            }
+
+            // Only this socket takes it, so it stays free: it may still be food for a mouth.
+            if (socket == Socket)
+            {
+                FeedPiece(piece);
+            }
+        }
+
+        // Food let go over an open mouth (a mouth in the eater map, found within a unit each side)
+        // is eaten, and goes back to its pool.
+        private void FeedPiece(ISocketable piece)
+        {
+            EaterMap map = GetComponentInParent<EaterMap>();
+            Collider2D body = piece.Moveable.GetComponent<Collider2D>();
+            if (map && body && !piece.IsGrabbed() && EdibleUtil.IsEdible(piece))
+            {
+                Vector2 position = piece.Moveable.Position;
+                foreach (IEater eater in map.GetEaters(position + Vector2.left, position + Vector2.right))
+                {
+                    if (body.OverlapPoint(eater.Position))
+                    {
+                        eater.Eat(piece as IEdible);
+                        PieceManager.Instance.StashPiece(piece as IPiece);
+                        return;
+                    }
+                }
             }
         }
     }

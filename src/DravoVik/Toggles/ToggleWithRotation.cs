@@ -11,6 +11,9 @@ namespace DravoVik.Toggles {
     [Range(0f, 180f)]
     [SerializeField] private float m_RotationInterval;
 
+    // The multiple of the interval last turned past; none before the first frame.
+    private float m_Turn = float.NaN;
+
     private Toggle Toggle {
       get {
         return m_Toggle;
@@ -42,11 +45,13 @@ namespace DravoVik.Toggles {
     }
 
     private void UpdateToggle() {
-      // Fires on every frame the rotation sits within the first degree of a multiple of the
-      // interval, e.g. interval 90 at 90.4 degrees; an interval of 0 gives NaN and never fires.
-      if (Rotatable && Toggle && Mathf.Floor(Rotatable.Degrees % RotationInterval) == 0f) {
+      // Fires on the frame the rotation turns past a multiple of the interval, e.g. interval 90
+      // from 85 to 95 degrees or back; an interval of 0 never fires.
+      float turn = Rotatable ? Mathf.Floor(Rotatable.Degrees / RotationInterval) : float.NaN;
+      if (Rotatable && Toggle && RotationInterval > 0f && turn != m_Turn && !float.IsNaN(m_Turn)) {
         Toggle.ToggleNext();
       }
+      m_Turn = turn;
     }
   }
 }

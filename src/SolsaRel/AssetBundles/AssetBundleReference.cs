@@ -19,6 +19,8 @@ namespace SolsaRel.AssetBundles
             AssetBundleReference reference;
             if (!_References.TryGetValue(assetBundleName, out reference))
             {
+                // While quitting there is no loader to run the load: no reference, an empty request.
+                if (!AssetBundleLoader.Instance) return null;
                 reference = new AssetBundleReference(assetBundleName);
                 _References.Add(assetBundleName, reference);
             }

@@ -54,11 +54,13 @@ namespace DravoVik.Rigs.Behaviours
             return m_Receivers; } }
 
         /// <summary>
-        /// The old behaviour is always deactivated, even when the new one is the same object and
-        /// therefore not reactivated unless forced.
+        /// The old behaviour is deactivated only when it is left, or restarted by force; the same
+        /// one again keeps running.
         /// </summary>
         public void SetBehaviour(IRigBehaviour behaviour, bool force) {
-            Deactivate(Behaviour);
+            if (force || behaviour != Behaviour) {
+                Deactivate(Behaviour);
+            }
             Activate(behaviour, force);
         }
 

@@ -17,6 +17,15 @@ public class SplatEmitter : MonoBehaviour, IEater, IProximityPoint {
     }
   }
 
+  // Food finds the emitter through the nearest EaterMap above it, while it is enabled.
+  private void OnEnable() {
+    GetComponentInParent<EaterMap>().AddPoint(this);
+  }
+
+  private void OnDisable() {
+    GetComponentInParent<EaterMap>().RemovePoint(this);
+  }
+
   #region Components
 
   private Layer m_Layer;

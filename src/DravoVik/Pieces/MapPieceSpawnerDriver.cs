@@ -290,7 +290,8 @@ namespace DravoVik.Pieces
 
                 // Carries the detached piece over. This runs even when nothing was detached, so
                 // detached may be null here.
-                newPiece.Socket.Attach(detached);
+                if (newPiece.Socket)
+                    newPiece.Socket.Attach(detached);
 
                 AudioUtil.PlayAudio(m_OutputAudio);
             }

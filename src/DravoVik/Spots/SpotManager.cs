@@ -69,8 +69,9 @@ public class SpotManager : MonoBehaviour {
     }
 
     public void Update() {
-      // Drivers run in comparer order each time UpdateDrivers is called.
-      foreach (var driver in Drivers.Contents) {
+      // Drivers run in comparer order each time UpdateDrivers is called. A copy is stepped, as a
+      // driver's step may enable or disable drivers (a stashed piece that carries one).
+      foreach (var driver in Drivers.Contents.ToArray()) {
         driver.UpdateDriver();
       }
     }

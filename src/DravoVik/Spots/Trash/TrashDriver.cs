@@ -175,9 +175,9 @@ namespace DravoVik.Spots.Trash
     #region Updates
     private void UpdateTimer()
     {
-      // The timer only advances while a piece is held, and at the fixed step, so UpdateDriver is
-      // expected to run once per fixed update.
-      TimeSinceTrashed += Trashable == null ? 0f : UnityEngine.Time.fixedDeltaTime;
+      // The timer only advances while a piece is held, by the frame's time, as UpdateDriver runs
+      // once per frame.
+      TimeSinceTrashed += Trashable == null ? 0f : UnityEngine.Time.deltaTime;
     }
     private void UpdateTargetPosition()
     {

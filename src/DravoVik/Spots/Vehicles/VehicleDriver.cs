@@ -24,6 +24,7 @@ namespace DravoVik.Spots.Vehicles
       Dragger.UpdateDragger();
       Mover.UpdateMover();
       UpdateSuspension();
+      foreach (VehiclePipeDriver pipe in GetComponentsInChildren<VehiclePipeDriver>()) pipe.UpdatePipe(Mover.Velocity);
     }
     public int DriverPriority { get { return 0; } }
     #endregion

@@ -5,7 +5,7 @@ using DravoVik.Pieces;
 using DravoVik.Sockets;
 
 namespace DravoVik.Spots.Water {
-    public class PondDriver: MonoBehaviour, ISpotDriver {
+    public class PondDriver: MonoBehaviour, ISpotDriver, IPieceAcceptor {
         [SerializeField]
         private float m_LeftBound = default(float);
 
@@ -67,6 +67,15 @@ namespace DravoVik.Spots.Water {
             return moveable.Position.x >= LeftBound && moveable.Position.x <= RightBound && moveable.Position.y <= WaterHeight;
         }
 
+        // A free piece let go over the water floats on a socket cloned for it.
+        public Socket GetAcceptingSocket(ISocketable piece) {
+            if (piece.IsGrabbed() || !IsInWater(piece.Moveable)) return null;
+            SocketDriver.TemporarilySocketPiece(piece as IPiece);
+            return piece.Socketable.Socket;
+        }
+
+        public int AcceptorPriority { get { return -1; } }
+
         public int DriverPriority {
             get {
                 return 0;
@@ -75,10 +84,12 @@ namespace DravoVik.Spots.Water {
 
         private void OnEnable() {
             SpotManager.Instance.AddDriver(this);
+            SocketManager.Instance.AddAcceptor(this);
         }
 
         private void OnDisable() {
             SpotManager.Instance.RemoveDriver(this);
+            SocketManager.Instance.RemoveAcceptor(this);
         }
 
         private void UpdateSockets() {

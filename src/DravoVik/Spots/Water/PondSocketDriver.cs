@@ -334,8 +334,10 @@ namespace DravoVik.Spots.Water {
         }
 
         private void StashSunkPiece(IPiece piece) {
-            PieceManager.Instance.StashPiece(piece);
+            // Turned on again while the piece is still active, since a stashed piece's point is
+            // no longer found.
             SocketProximityPoint.FindInstance(piece.Socket).enabled = true;
+            PieceManager.Instance.StashPiece(piece);
         }
 
         private bool IsSunk(IPiece piece) {

@@ -1,11 +1,12 @@
 using DravoVik.Core;
 using DravoVik.Effects.Bendy;
 using DravoVik.Sockets;
+using DravoVik.Spots;
 using UnityEngine;
 
 namespace Zoo.Spots.TireSwing
 {
-    public class TireSwingBranch : MonoBehaviour
+    public class TireSwingBranch : MonoBehaviour, ISpotDriver
     {
         [SerializeField]
         private SnappingForce[] m_SnappingForces;
@@ -32,6 +33,10 @@ namespace Zoo.Spots.TireSwing
             BendyDock.UpdateDock();
         }
 
+        public void UpdateDriver() { UpdateBranch(); }
+
+        public int DriverPriority => 0;
+
         private BendyDock BendyDock => m_BendyDock = m_BendyDock ?? GetComponentInChildren<BendyDock>();
 
         private BendyMesh BendyMesh => m_BendyMesh = m_BendyMesh ?? GetComponentInChildren<BendyMesh>();
@@ -44,6 +49,7 @@ namespace Zoo.Spots.TireSwing
 
         private void OnEnable()
         {
+            SpotManager.Instance.AddDriver(this);
             foreach (var force in SnappingForces)
             {
                 SubscribeToSnappingForce(force);
@@ -52,6 +58,7 @@ namespace Zoo.Spots.TireSwing
 
         private void OnDisable()
         {
+            SpotManager.Instance.RemoveDriver(this);
             foreach (var force in SnappingForces)
             {
                 UnsubscribeFromSnappingForce(force);

@@ -240,11 +240,6 @@ namespace Playset
         {
             var piece = MakePiece(name, sku, width, height, mass);
             var root = piece.gameObject;
-            // Its references to its parts are set as its prefab has them, so that it is aligned
-            // even while still in its inactive pool.
-            piece.Add<Piece>("m_Alignable", root.GetComponent<Alignable>(), "m_Floorable", root.GetComponent<DravoVik.Flooring.Floorable>(),
-                "m_Grabbable", root.GetComponent<Grabbable>());
-            root.Add<Alignable>("m_Moveable", root.GetComponent<Moveable>());
             root.Add<RigDriver>();
 
             var body = SceneKit.Make("Body", root.transform);

@@ -56,20 +56,6 @@ namespace Playset
             Stage(typeof(Zoo.Coin), Ground, 10.5f, -3.5f);
             Stage(typeof(Zoo.HatPith), Hook, 13.5f, 0.2f);
             Stage(typeof(Zoo.CrackersParrot), Ground, 18f, -3.5f).gameObject.Add<StagedPieceFaceReactor>("m_Delay", 1f);
-            foreach (var piece in Inventory.GetComponentsInChildren<Piece>(true)) Wired(piece);
-        }
-
-        /// <summary>
-        /// Sets the piece's references to its parts as its prefab has them, so that a piece still
-        /// in its inactive pool is aligned before it is attached.
-        /// </summary>
-        public static Piece Wired(Piece piece)
-        {
-            SceneKit.Set(piece, "m_Alignable", piece.GetComponentInChildren<Alignable>(true));
-            SceneKit.Set(piece, "m_Floorable", piece.GetComponentInChildren<DravoVik.Flooring.Floorable>(true));
-            SceneKit.Set(piece, "m_Grabbable", piece.GetComponentInChildren<Grabbable>(true));
-            SceneKit.Set(piece.Alignable, "m_Moveable", piece.Moveable);
-            return piece;
         }
 
         /// <summary>

@@ -24,13 +24,9 @@ namespace Playset
 
         partial void BuildPlay()
         {
-            // Staged into snapping sockets, they are aligned while still in the inactive pool,
-            // so each keeps its Alignable as its prefab does.
             Pear = MakePiece("Pear", typeof(Zoo.Pear), 0.5f, 0.6f, 0.5f);
-            SceneKit.Set(Pear, "m_Alignable", Pear.GetComponent<Alignable>());
             Stock(Pear, 1);
             Sloth = MakePiece("Sloth", typeof(Zoo.ToySloth), 0.6f, 0.8f, 1f);
-            SceneKit.Set(Sloth, "m_Alignable", Sloth.GetComponent<Alignable>());
             Stock(Sloth, 1);
 
             // The pear comes off the branch only when pulled a unit downward.

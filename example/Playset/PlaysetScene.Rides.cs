@@ -55,15 +55,15 @@ namespace Playset
 
         partial void BuildRides()
         {
-            Stock(Penguin = RideRider("Penguin", typeof(Zoo.CharliePenguin), 0.6f, 0.8f, 1f), 1);
-            Stock(Rhino = RideRider("Rhino", typeof(Zoo.NoahRhino), 0.9f, 1f, 2f), 1);
+            Stock(Penguin = MakePiece("Penguin", typeof(Zoo.CharliePenguin), 0.6f, 0.8f, 1f), 1);
+            Stock(Rhino = MakePiece("Rhino", typeof(Zoo.NoahRhino), 0.9f, 1f, 2f), 1);
             // The koala has a seat on its head, where a small rider can sit.
-            Koala = RideRider("Koala", typeof(Zoo.ColeKoala), 0.6f, 0.7f, 1f);
+            Koala = MakePiece("Koala", typeof(Zoo.ColeKoala), 0.6f, 0.7f, 1f);
             SceneKit.Set(Koala, "m_Socket", MakeSocket("Head", Koala.transform, 0f, 0.9f, typeof(ButtAnchor)));
             Stock(Koala, 1);
-            Stock(Monkey = RideRider("Monkey", typeof(Zoo.MrTeenyMonkey), 0.5f, 0.6f, 0.5f), 1);
-            Stock(Lemur = RideRider("Lemur", typeof(Zoo.MiaLemur), 0.4f, 0.6f, 0.5f), 1);
-            Stock(Bone = RideRider("Bone", typeof(Zoo.Bone), 0.5f, 0.3f, 0.2f), 1);
+            Stock(Monkey = MakePiece("Monkey", typeof(Zoo.MrTeenyMonkey), 0.5f, 0.6f, 0.5f), 1);
+            Stock(Lemur = MakePiece("Lemur", typeof(Zoo.MiaLemur), 0.4f, 0.6f, 0.5f), 1);
+            Stock(Bone = MakePiece("Bone", typeof(Zoo.Bone), 0.5f, 0.3f, 0.2f), 1);
             Stock(BuildGator(), 1);
 
             BuildTorch(-35.5f);
@@ -288,8 +288,7 @@ namespace Playset
             var sky = SceneKit.Make("Sky", root.transform).Add<Socket>();
             var target = SceneKit.Make("Target", sky.transform, 0f, 0.4f).Add<Moveable>();
             var cloud = SceneKit.Make("Cloud", Inventory);
-            Cloud = cloud.Add<WeatherCloud>("m_SKU", typeof(Zoo.AlbusCloud), "m_Mass", 5f);
-            cloud.Add<Grabbable>();
+            Cloud = cloud.Add<WeatherCloud>("m_SKU", typeof(Zoo.AlbusCloud), "m_Mass", 5f, "m_Grabbable", cloud.Add<Grabbable>());
             cloud.Box(2.4f, 1f);
             cloud.Add<TouchAreaGrabber>();
             var bob = SceneKit.Make("Bob", cloud.transform);
@@ -311,7 +310,6 @@ namespace Playset
             cloud.Add<WeatherCloudMover>("m_Cloud", Cloud.Moveable, "m_Target", target, "m_Extents", new Vector2(2f, 0.4f),
                 "m_Response", 0.2f, "m_Friction", 0.1f, "m_Gravity", 0.1f, "m_Lift", 0.2f, "m_Mass", 10f);
             cloud.Add<WeatherCloudDeformer>("m_BendyMeshes", new[] { CloudPuff }, "m_BendyDocks", new[] { puffDock });
-            RideWired(Cloud);
             Stock(Cloud, 1);
             Stage(typeof(Zoo.AlbusCloud), sky, x, 3.2f);
             root.Add<WeatherCloudDriver>();
@@ -320,38 +318,14 @@ namespace Playset
         /// <summary>The gator: a piece of its own kind, that hears day and night.</summary>
         Piece BuildGator()
         {
-            var go = SceneKit.Make("Gator", Inventory);
-            Gator = go.Add<GatorDriver>("m_SKU", typeof(Zoo.AllyGator), "m_Mass", 2f);
-            go.Add<Alignable>();
-            go.Add<DravoVik.Flooring.Floorable>();
-            go.Add<Grabbable>();
-            go.Box(1.4f, 0.6f, 0f, 0.3f);
-            go.Add<TouchAreaGrabber>();
-            go.Add<DravoVik.Panning.GrabbedPanTarget>();
-            go.Add<DravoVik.Looking.LookTarget>();
-            SceneKit.Make("Butt", go.transform).Add<ButtAnchor>();
-            SceneKit.Make("Feet", go.transform).Add<FootAnchor>();
-            go.Add<Zoo.Time.TimeStatePieceBehaviour>();
-            return RideWired(Gator);
+            Gator = MakePiece<GatorDriver>("Gator", typeof(Zoo.AllyGator), 1.4f, 0.6f, 2f);
+            Gator.gameObject.Add<Zoo.Time.TimeStatePieceBehaviour>();
+            return Gator;
         }
 
         //
         // Building blocks of the rides
         //
-
-        /// <summary>A rider as its prefab has it: its parts wired, so it snaps into a seat from its pool.</summary>
-        Piece RideRider(string name, Type sku, float width, float height, float mass)
-        {
-            return RideWired(MakePiece(name, sku, width, height, mass));
-        }
-
-        static Piece RideWired(Piece piece)
-        {
-            SceneKit.Set(piece, "m_Alignable", piece.GetComponent<Alignable>());
-            SceneKit.Set(piece, "m_Floorable", piece.GetComponent<DravoVik.Flooring.Floorable>());
-            SceneKit.Set(piece, "m_Grabbable", piece.GetComponent<Grabbable>());
-            return piece;
-        }
 
         /// <summary>
         /// A snapping seat that moves with its ride: riders snap in by the anchor type, and it

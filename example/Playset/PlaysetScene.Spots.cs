@@ -63,7 +63,6 @@ namespace Playset
             Stock(Bottle = Topped(MakePiece("Bottle", typeof(Zoo.WaterBottle), 0.4f, 1f, 0.5f), 1f, true), 1);
             Stock(Squid = Topped(MakePiece("Squid", typeof(Zoo.ToySquid), 0.6f, 0.9f, 0.5f), 0.9f, false), 1);
             Stock(Tiger = Topped(MakePiece("Tiger", typeof(Zoo.ToyTiger), 0.5f, 0.9f, 1.5f), 0.9f, false), 1);
-            foreach (var piece in new[] { Peacock, Can, Bottle, Squid, Tiger }) Wired(piece);
 
             BuildPuddle(20.3f);
             BuildRug(21.5f);

@@ -183,15 +183,21 @@ namespace Playset
         /// <summary>
         /// A piece as its prefab has it, standing on its feet at its position: its body (moveable,
         /// socketable, depth layer), touch area and grab, floor contact, the pan's tracking, and
-        /// the butt and foot anchors at the feet. Stock it to put it into the inventory.
+        /// the butt and foot anchors at the feet. It keeps its parts as its prefab does, so it is
+        /// aligned even while still in its inactive pool. Stock it to put it into the inventory.
         /// </summary>
         public Piece MakePiece(string name, Type sku, float width, float height, float mass)
         {
+            return MakePiece<Piece>(name, sku, width, height, mass);
+        }
+
+        public T MakePiece<T>(string name, Type sku, float width, float height, float mass) where T : Piece
+        {
             var go = SceneKit.Make(name, Inventory);
-            var piece = go.Add<Piece>("m_SKU", sku, "m_Mass", mass);
-            go.Add<Alignable>();
-            go.Add<Floorable>();
-            go.Add<Grabbable>();
+            var piece = go.Add<T>("m_SKU", sku, "m_Mass", mass);
+            SceneKit.Set(piece, "m_Alignable", go.Add<Alignable>("m_Moveable", piece.Moveable));
+            SceneKit.Set(piece, "m_Floorable", go.Add<Floorable>());
+            SceneKit.Set(piece, "m_Grabbable", go.Add<Grabbable>());
             go.Box(width, height, 0f, height / 2f);
             go.Add<TouchAreaGrabber>();
             go.Add<GrabbedPanTarget>();

@@ -155,7 +155,7 @@ namespace Playset
             air.Add<PieceDragger>("m_Socket", Air, "m_AcceptorPriority", -100,
                 "m_Confiner", air.Add<Confiner>("m_Left", -6.2f, "m_Right", 6.2f),
                 "m_Dragger", air.Add<Dragger>("m_Stiffness", 0.5f, "m_GrabOffsetDecayRate", 0.5f),
-                "m_Floorer", air.Add<Floorer>("m_Gravity", 0.15f));
+                "m_Floorer", air.Add<Floorer>("m_Gravity", 0.02f));
             air.Add<AttachToFloor>("m_Socket", Air);
         }
 

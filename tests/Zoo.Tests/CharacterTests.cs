@@ -356,13 +356,13 @@ namespace Zoo.Tests
             Vector2 spot = scene.Splatter.transform.position;
             Hold(Piece("ToyElephant"), spot + 0.1f * Vector2.up);
             TouchScript.Run("up 1");
-            Host.Step(2);
+            Host.Step(5);
             Assert.DoesNotContain(Object.FindObjectsOfType<Raindrop>(), d => d.gameObject.activeInHierarchy);
 
             var tomato = Piece("Tomato");
             Hold(tomato, spot + 0.1f * Vector2.up);
             TouchScript.Run("up 1");
-            Host.Step(2);
+            Host.Step(5);
             Assert.False(tomato.gameObject.activeInHierarchy);
             var drops = Object.FindObjectsOfType<Raindrop>().Where(d => d.gameObject.activeInHierarchy).ToArray();
             Assert.Equal(6, drops.Length);

@@ -155,6 +155,8 @@ namespace Zoo.Tests
             var crown = (Piece)cupcake.Socket.GetFirstContent();
             Assert.Equal("HatCrown", crown.name);
             DropInto(cupcake, m_Scene.Tray);
+            // The tray settles from the landing, within the delay, before the finger holds on.
+            Host.Step(35);
 
             Touch("down 2", cupcake.Moveable.Position + new Vector2(0f, 0.2f));
             Host.Step(120);

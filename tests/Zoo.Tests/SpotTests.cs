@@ -226,6 +226,7 @@ namespace Zoo.Tests
             Vector2 water = m_Scene.Pond.transform.position;
             Touch("down 1", m_Scene.Squid.Moveable.Position + new Vector2(0f, 0.3f));
             Touch("move 1", water + new Vector2(0f, 2f), 20);
+            Host.Step(10);
             TouchScript.Run("up 1");
             Host.Step(30);
 

@@ -4,8 +4,8 @@ using UnityEngine;
 namespace DravoVik.Flooring
 {
     /// <summary>
-    /// Stops a moving item on the floor of its socket: an item that is not held falls until it
-    /// reaches the floor and lands; one that is lifted off leaves the floor.
+    /// Stops a moving item on the floor of its socket: an item that is not held gains a step of
+    /// gravity until it reaches the floor and lands; one that is lifted off leaves the floor.
     /// </summary>
     public class Floorer : MonoBehaviour
     {
@@ -33,7 +33,6 @@ namespace DravoVik.Flooring
                     if (!floorable.CurrentFloor)
                     {
                         moveable.Velocity += m_Gravity * Vector2.down;
-                        moveable.ApplyVelocity();
                     }
 
                     FloorPoint floorPoint = floor.GetFloorAt(moveable.Position.x);

@@ -152,7 +152,8 @@ namespace DravoVik.Sockets
         {
             // Order matters here: drag first, then boundary, then floor. Because the floor step
             // comes last, it can take back a boundary push that points into the floor.
-            Vector2 velocity = Dragger.CalculateDragVelocity(piece as IDraggable, Dragger.Stiffness);
+            // A held piece is dragged; a free one keeps its own velocity, so one thrown in flies on.
+            Vector2 velocity = piece.IsGrabbed() ? Dragger.CalculateDragVelocity(piece as IDraggable, Dragger.Stiffness) : piece.Moveable.Velocity;
             velocity = ApplyBoundaryForce(piece, boundary, velocity);
             velocity = ApplyFloorForce(piece, velocity);
 

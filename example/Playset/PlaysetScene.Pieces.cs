@@ -164,18 +164,5 @@ namespace Playset
             foreach (var sku in skus) SceneKit.Make(sku.Name, list.transform).Add<SerializedPieceSKU>("m_SKU", sku);
             return list;
         }
-
-        /// <summary>A particle effect as its prefab has it: the system on a depth layer.</summary>
-        public ParticleSystem Particles(string name)
-        {
-            var prefabs = Managers.Find("Prefabs") ?? SceneKit.Make("Prefabs", Managers).transform;
-            var go = SceneKit.Make(name, prefabs);
-            go.Add<TalsaVio.Depth.Layer>();
-            var particles = go.Add<ParticleSystem>();
-            var main = particles.main;
-            main.loop = false;
-            main.duration = 0.5f;
-            return particles;
-        }
     }
 }

@@ -216,7 +216,7 @@ namespace Playset
             SwingSeat.gameObject.Add<DetachOnPluck>("m_Socket", SwingSeat, "m_Distance", 1f);
             var rock = SceneKit.Make("Rock", ride.transform, -1.5f, -3f);
             rock.Add<TalsaVio.Depth.Layer>();
-            var dust = rock.Add<ParallaxParticles>("m_ParticleSystem", RideParticles("Dust"));
+            var dust = rock.Add<ParallaxParticles>("m_ParticleSystem", Particles("Dust"));
 
             var swing = ride.Add<Swing>("m_ParallaxParticles", dust, "m_CollisionPosition", collision.transform,
                 "m_ObstaclePosition", rock.transform, "m_CollisionSound", Sound("Bump"));
@@ -351,19 +351,6 @@ namespace Playset
             renderer.sharedMaterial = material;
             go.Add<MeshFilter>().sharedMesh = new Mesh { name = go.name };
             return go.Add<BendyMesh>("m_Renderer", renderer);
-        }
-
-        /// <summary>A particle effect as its prefab has it: a short burst on a depth layer.</summary>
-        ParticleSystem RideParticles(string name)
-        {
-            var prefabs = Managers.Find("Prefabs") ?? SceneKit.Make("Prefabs", Managers).transform;
-            var go = SceneKit.Make(name, prefabs);
-            go.Add<TalsaVio.Depth.Layer>();
-            var particles = go.Add<ParticleSystem>();
-            var main = particles.main;
-            main.loop = false;
-            main.duration = 0.5f;
-            return particles;
         }
     }
 }

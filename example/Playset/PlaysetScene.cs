@@ -246,6 +246,19 @@ namespace Playset
             return go;
         }
 
+        /// <summary>A particle effect as its prefab has it: a short burst on a depth layer.</summary>
+        public ParticleSystem Particles(string name)
+        {
+            var prefabs = Managers.Find("Prefabs") ?? SceneKit.Make("Prefabs", Managers).transform;
+            var go = SceneKit.Make(name, prefabs);
+            go.Add<Layer>();
+            var particles = go.Add<ParticleSystem>();
+            var main = particles.main;
+            main.loop = false;
+            main.duration = 0.5f;
+            return particles;
+        }
+
         /// <summary>Moves the view to world x at once, as the staging does when the scene starts.</summary>
         public void PanTo(float x)
         {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using CalterelAudio;
 using DravoVik.Audio;
@@ -45,12 +44,6 @@ namespace Zoo.Tests
             return m_Scene;
         }
 
-        void Touch(string command, Vector2 world, string frames = "")
-        {
-            Vector2 screen = m_Scene.ScreenOf(world);
-            TouchScript.Run(string.Format(CultureInfo.InvariantCulture, "{0} {1:0} {2:0} {3}", command, screen.x, screen.y, frames));
-        }
-
         Piece Piece(string name)
         {
             return m_Scene.World.GetComponentsInChildren<Piece>().First(p => p.name == name);
@@ -65,7 +58,7 @@ namespace Zoo.Tests
         void Hold(Piece piece, Vector2 point)
         {
             Touch("down 1", Centre(piece));
-            Touch("move 1", point, "30");
+            Touch("move 1", point, 30);
             Host.Step(30);
         }
 
@@ -211,7 +204,7 @@ namespace Zoo.Tests
             Assert.True(pupil.localPosition.x > 0.02f);
             Assert.NotEqual(0f, spring.RestAngle);
 
-            Touch("move 1", Near(3.5f, 1f), "10");
+            Touch("move 1", Near(3.5f, 1f), 10);
             Host.Step(90);
             Assert.Equal("Idle", State(scene.Hippo));
             Assert.Equal(0f, spring.RestAngle);

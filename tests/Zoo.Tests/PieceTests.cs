@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using DravoVik.Core;
 using DravoVik.Pieces;
@@ -360,12 +359,6 @@ namespace Zoo.Tests
         float[] TrayHeights(int frames) => Enumerable.Range(0, frames).Select(_ => { Host.Step(); return m_Scene.Tray.Position.y; }).ToArray();
 
         Piece OnGround(string name) => m_Scene.Ground.GetContents().OfType<Piece>().First(p => p.name == name);
-
-        void Touch(string command, Vector2 world, int frames = 0)
-        {
-            Vector2 screen = m_Scene.ScreenOf(world);
-            TouchScript.Run(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3}", command, screen.x, screen.y, frames > 0 ? frames.ToString() : ""));
-        }
 
         /// <summary>Grabs the piece low on its body and drags it up and away, then lets go.</summary>
         void TakeOut(Piece piece)

@@ -278,8 +278,7 @@ namespace Zoo.Tests
         /// <summary>Runs a touch command at the screen point of a world point.</summary>
         void Touch(string command, float x, float y, int frames = 1)
         {
-            Vector2 screen = m_Scene.ScreenOf(new Vector2(x, y));
-            TouchScript.Run(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3}", command, screen.x, screen.y, frames));
+            Touch(command, new Vector2(x, y), frames);
         }
 
         void Touch(string command)

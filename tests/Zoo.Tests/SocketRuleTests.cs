@@ -20,17 +20,6 @@ namespace Zoo.Tests
     /// </summary>
     public class SocketRuleTests : SceneTest
     {
-        // The camera sits at the origin: world (x, y) is screen (512 + 76.8 x, 384 + 76.8 y).
-        static Vector2 Px(float x, float y) => new Vector2(512f + 76.8f * x, 384f + 76.8f * y);
-        static void Down(int finger, float x, float y) { TouchDispatcher.Instance.Began(finger, Px(x, y)); Host.Step(); }
-        static void Move(int finger, float x, float y) { TouchDispatcher.Instance.Moved(finger, Px(x, y)); Host.Step(); }
-        static void Up(int finger) { TouchDispatcher.Instance.Ended(finger); Host.Step(); }
-
-        static void Near(Vector2 expected, Vector2 actual, float tolerance = 1e-3f)
-        {
-            Assert.True((expected - actual).magnitude < tolerance, $"expected {expected}, got {actual}");
-        }
-
         /// <summary>A world layer with the socket manager and a camera, not yet woken.</summary>
         static Transform MakeWorld()
         {

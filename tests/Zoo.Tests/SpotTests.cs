@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using DravoVik.Core;
 using DravoVik.Effects.Rain;
@@ -403,12 +402,6 @@ namespace Zoo.Tests
         }
 
         Vector2 At(float x, float y) => m_Scene.World.TransformPoint(new Vector3(x, y, 0f));
-
-        void Touch(string command, Vector2 world, int frames = 0)
-        {
-            Vector2 screen = m_Scene.ScreenOf(world);
-            TouchScript.Run(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3}", command, screen.x, screen.y, frames > 0 ? frames.ToString() : ""));
-        }
 
         /// <summary>Carries the piece by its body to just above the point, holds it still, lets go.</summary>
         void Drop(Piece piece, Vector2 point)

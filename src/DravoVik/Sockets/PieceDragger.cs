@@ -153,7 +153,9 @@ namespace DravoVik.Sockets
             // Order matters here: drag first, then boundary, then floor. Because the floor step
             // comes last, it can take back a boundary push that points into the floor.
             // A held piece is dragged; a free one keeps its own velocity, so one thrown in flies on.
-            Vector2 velocity = piece.IsGrabbed() ? Dragger.CalculateDragVelocity(piece as IDraggable, Dragger.Stiffness) : piece.Moveable.Velocity;
+            Vector2 velocity = piece.IsGrabbed()
+                ? Dragger.CalculateDragVelocity(piece as IDraggable, Dragger.Stiffness)
+                : piece.Moveable.Velocity;
             velocity = ApplyBoundaryForce(piece, boundary, velocity);
             velocity = ApplyFloorForce(piece, velocity);
 
@@ -209,7 +211,9 @@ namespace DravoVik.Sockets
         {
             // A piece still free after flooring is offered to the acceptors again, so one that is
             // let go near a free socket snaps in.
-            Socket socket = piece.Socketable.Socket == Socket ? SocketManager.Instance.FindAcceptingSocket(piece) : null;
+            Socket socket = piece.Socketable.Socket == Socket
+                ? SocketManager.Instance.FindAcceptingSocket(piece)
+                : null;
 
             if (socket)
             {

@@ -16,6 +16,7 @@ namespace DravoVik.Spots.Vehicles
     private VehicleMover m_Mover;
     private VehicleSuspension m_Suspension;
     private SnappingForce m_SnappingForce;
+    private VehiclePipeDriver[] m_Pipes;
     #endregion
 
     #region ISpotDriver
@@ -24,7 +25,7 @@ namespace DravoVik.Spots.Vehicles
       Dragger.UpdateDragger();
       Mover.UpdateMover();
       UpdateSuspension();
-      foreach (VehiclePipeDriver pipe in GetComponentsInChildren<VehiclePipeDriver>()) pipe.UpdatePipe(Mover.Velocity);
+      foreach (VehiclePipeDriver pipe in Pipes) pipe.UpdatePipe(Mover.Velocity);
     }
     public int DriverPriority { get { return 0; } }
     #endregion
@@ -114,6 +115,16 @@ namespace DravoVik.Spots.Vehicles
           m_SnappingForce ??
           GetComponentInChildren<SnappingForce>();
         return m_SnappingForce;
+      }
+    }
+    private VehiclePipeDriver[] Pipes
+    {
+      get
+      {
+        m_Pipes =
+          m_Pipes ??
+          GetComponentsInChildren<VehiclePipeDriver>();
+        return m_Pipes;
       }
     }
     #endregion

@@ -231,9 +231,10 @@ namespace Playset
         ///         the head), Look (face Looking or Hungry, LookBehaviour, focuser,
         ///         LookTargetDefocuser), EatReaction (face Chomp with its voice, LerpingForce on the
         ///         body, timeout 1 s), FaceReaction (faces Happy/Laugh/Wink at random with their
-        ///         voices, Impulse on the body, timeout 1.5 s), Sleep (face Sleep, a Snore loop
-        ///         through ProximityAudioBehaviour, slow Breathe), and BodyReaction (an Impulse on
-        ///         the head's ScaleSpring).
+        ///         voices, Impulse on the body, the cheeks Head/Variants Plain/Blush toggled on by
+        ///         ToggleOnBehaviour, timeout 1.5 s), Sleep (face Sleep, a Snore loop through
+        ///         ProximityAudioBehaviour, slow Breathe, a PeriodicForce puffing the body up and
+        ///         down), and BodyReaction (an Impulse on the head's ScaleSpring).
         /// Each expression has a mesh per key: "NameMouth" and "NameEyes".
         /// </summary>
         public Piece MakeCharacter(string name, Type sku, float width, float height, float mass)
@@ -304,14 +305,17 @@ namespace Playset
             var react = State(brain, "FaceReaction", face, FaceBehaviour.FaceExpressionMode.Random, true, "Happy", "Laugh", "Wink");
             react.Add<ForceRouting>("m_Target", stretch);
             var hop = react.Add<Impulse>("m_Angle", 90f, "m_Magnitude", 0.05f);
-            Compound(react, react.GetComponent<FaceBehaviour>(), Voice(react, moveable), hop, react.Add<TimeoutBehaviour>("m_Duration", 1.5f));
+            var blush = react.Add<ToggleOnBehaviour>("m_Toggle", Variants(head.transform, "Plain", "Blush"));
+            Compound(react, react.GetComponent<FaceBehaviour>(), Voice(react, moveable), hop, blush, react.Add<TimeoutBehaviour>("m_Duration", 1.5f));
 
             var sleep = State(brain, "Sleep", face, FaceBehaviour.FaceExpressionMode.Cycle, false, "Sleep");
             var snore = sleep.Add<ProximityAudioBehaviour>("m_AudioClip", new AudioClip("Snore"), "m_IsLoop", true,
                 "m_ProximityAudio", new AudioProximityPoint { Moveable = moveable });
             var slow = sleep.Add<Breathe>("m_MotionTarget", moveable, "m_Amp", new Vector2(0f, 1f), "m_AmpScale", 0.004f,
                 "m_Freq", Vector2.one, "m_FreqScale", 0.25f);
-            Compound(sleep, sleep.GetComponent<FaceBehaviour>(), snore, slow);
+            var puff = sleep.Add<PeriodicForce>("m_AxisAngle", 90f, "m_Amp", 0.004f, "m_Freq", 0.25f, "m_DutyCycle", 0.2f);
+            SceneKit.Make("Puff", sleep.transform).Add<ForceRouting>("m_Target", stretch);
+            Compound(sleep, sleep.GetComponent<FaceBehaviour>(), snore, slow, puff);
 
             var jolt = SceneKit.Make("BodyReaction", brain.transform);
             jolt.Add<ForceRouting>("m_Target", squash);

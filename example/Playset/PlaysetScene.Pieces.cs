@@ -12,7 +12,7 @@ namespace Playset
 {
     /// <summary>
     /// The pieces' part of the playset, at world x 7 to 19: a food stall whose slot refills from
-    /// its lists (a treat every third piece), a gumball machine whose springy tray turns a coin
+    /// its lists (a treat after every third piece), a gumball machine whose springy tray turns a coin
     /// into a gumball and a vanilla cupcake into a chocolate one, a pedestal, a hook, a bathtub
     /// that hides the legs of who sits in it, a nest spot, and Crackers the parrot, who reacts to
     /// them; the pieces are staged among them at start.
@@ -26,14 +26,14 @@ namespace Playset
 
         partial void BuildPieces()
         {
-            Bananas = Stock(MakePiece("Banana", typeof(Zoo.Banana), 0.6f, 0.4f, 0.3f), 2);
-            Stock(MakePiece("Orange", typeof(Zoo.Orange), 0.5f, 0.5f, 0.4f), 1);
+            Bananas = Stock(Food("Banana", typeof(Zoo.Banana), new Color(1f, 1f, 0f, 1f)), 2);
+            Stock(Food("Orange", typeof(Zoo.Orange), new Color(1f, 0.5f, 0f, 1f)), 1);
             MakePiece("CottonCandy", typeof(Zoo.CottonCandy), 0.5f, 0.8f, 0.2f).transform.SetParent(Inventory.Find("Singles"), false);
             Coins = Stock(MakePiece("Coin", typeof(Zoo.Coin), 0.4f, 0.4f, 0.2f), 3);
             foreach (var gumball in new[] { typeof(Zoo.GumballBlue), typeof(Zoo.GumballRed), typeof(Zoo.GumballYellow) })
                 Stock(MakePiece(gumball.Name, gumball, 0.4f, 0.4f, 0.2f), 3);
-            Stock(Stackable("CupcakeVanilla", typeof(Zoo.CupcakeVanilla), 0.7f, 0.8f), 1);
-            Stock(Stackable("CupcakeChocolate", typeof(Zoo.CupcakeChocolate), 0.7f, 0.8f), 1);
+            Stock(Stackable("CupcakeVanilla", typeof(Zoo.CupcakeVanilla), 0.7f, 0.9f), 1);
+            Stock(Stackable("CupcakeChocolate", typeof(Zoo.CupcakeChocolate), 0.7f, 0.9f), 1);
             Stock(MakePiece("HatCrown", typeof(Zoo.HatCrown), 0.5f, 0.4f, 0.1f), 1);
             Stock(MakePiece("HatPith", typeof(Zoo.HatPith), 0.6f, 0.4f, 0.1f), 1);
             Stock(Crackers = BuildParrot(0.9f, 1.2f), 1);
@@ -104,7 +104,10 @@ namespace Playset
             SceneKit.Make(message.Name, router.transform).Add<SpotMessageRouting>("m_SpotType", typeof(Spot), "m_MessageType", message, "m_Receiver", receiver);
         }
 
-        /// <summary>A piece with a socket on its top, where another piece sits.</summary>
+        /// <summary>
+        /// A piece with a socket on its top, where another piece sits. It is taller than the
+        /// snapping distance (0.8), or, let go, it snaps into its own top.
+        /// </summary>
         Piece Stackable(string name, Type sku, float width, float height)
         {
             var piece = MakePiece(name, sku, width, height, 0.5f);
@@ -114,7 +117,7 @@ namespace Playset
 
         /// <summary>
         /// A food stall: its slot refills a second after its piece is taken, from the regular list
-        /// in turn and from the treats every third piece, growing the new piece in with a pop.
+        /// (fruit, food for the characters) in turn and from the treats after every third piece, growing the new piece in with a pop.
         /// </summary>
         void BuildStall(float x)
         {

@@ -3,13 +3,14 @@ using DravoVik.Pieces;
 using DravoVik.Rigs;
 using DravoVik.Sockets;
 using DravoVik.Toggles;
+using TalsaVio.Depth;
 using UnityEngine;
 
 namespace Playset
 {
     /// <summary>
     /// Play in the start view (world x -6 to 6): beside the staged giraffe stand a tree with a pear
-    /// to pluck from its branch, a flower that opens at a touch, a stool whose seat takes a piece
+    /// to pluck from its branch (its leaves keep a pear from going back), a flower that opens at a touch, a stool whose seat takes a piece
     /// (its cushion changes, and the snap's push spins its pinwheel, which changes colour as it
     /// turns past each 45 degrees) and a crate with a toy sloth that comes out at once when grabbed.
     /// Hills far behind and grass in front show the parallax as the view pans. The camera draws a
@@ -37,6 +38,11 @@ namespace Playset
             branch.Add<SocketProximityPoint>("m_Socket", Branch);
             branch.Add<DetachOnPluck>("m_Socket", Branch, "m_IsDirectional", true, "m_Direction", -90f, "m_Distance", 1f);
             Stage(typeof(Zoo.Pear), Branch, -5f, 0.5f);
+            // The leaves in front of the branch keep a pear let go there from snapping back.
+            var leaves = SceneKit.Make("Leaves", tree.transform, 0f, 4f);
+            leaves.Add<Layer>();
+            leaves.Box(1.5f, 1f);
+            leaves.Add<SocketBlocker>();
 
             var flower = SceneKit.Make("Flower", World, -4f, -3.5f);
             flower.Box(0.6f, 0.8f, 0f, 0.4f);

@@ -1,4 +1,5 @@
 using System;
+using DravoVik.Audio;
 using DravoVik.Core;
 using DravoVik.Effects;
 using DravoVik.Effects.Bendy;
@@ -328,8 +329,8 @@ namespace Playset
         //
 
         /// <summary>
-        /// A snapping seat that moves with its ride: riders snap in by the anchor type, and it
-        /// follows the ride's dock (turning with it) when one is given.
+        /// A snapping seat that moves with its ride: riders snap in by the anchor type, with a
+        /// sound, and it follows the ride's dock (turning with it) when one is given.
         /// </summary>
         Socket RideSeat(string name, Transform parent, float x, float y, Type anchor, MoveableDock dock)
         {
@@ -338,6 +339,7 @@ namespace Playset
             go.Add<Moveable>();
             go.Add<SocketSnapper>("m_Socket", socket, "m_AnchorType", anchor);
             go.Add<SocketProximityPoint>("m_Socket", socket);
+            go.Add<SocketAudio>("m_Socket", socket, "m_AttachAudio", Sound("Snap"), "m_DetachAudio", Sound("Unsnap"));
             if (dock) go.Add<MoveableAnchor>("m_Dock", dock, "m_RotationTracking", 1f);
             return socket;
         }

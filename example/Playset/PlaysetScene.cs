@@ -172,7 +172,7 @@ namespace Playset
             var giraffe = MakePiece("Giraffe", typeof(Zoo.AbbyGiraffe), 1f, 2f, 2f);
             giraffe.gameObject.Add<AudioOnEnable>("m_Audio", Sound("Hello"));
             Stock(giraffe, 2);
-            Stock(MakePiece("Apple", typeof(Zoo.Apple), 0.5f, 0.5f, 0.5f), 3);
+            Stock(Food("Apple", typeof(Zoo.Apple), Color.red), 3);
             Stage(typeof(Zoo.AbbyGiraffe), Ground, -2f, -3.5f);
         }
 
@@ -217,15 +217,17 @@ namespace Playset
 
         /// <summary>
         /// A socket that pieces snap into by the anchor type (a piece put in sits on its butt or
-        /// stands on its feet), found by the snapping acceptor, that lets a held piece go.
+        /// stands on its feet), found by the snapping acceptor (where the piece it sits on, if
+        /// any, has moved to), that lets a held piece go, with a sound for each.
         /// </summary>
         public Socket MakeSocket(string name, Transform parent, float x, float y, Type anchor)
         {
             var go = SceneKit.Make(name, parent, x, y);
             var socket = go.Add<Socket>();
             go.Add<SocketSnapper>("m_Socket", socket, "m_AnchorType", anchor);
-            go.Add<SocketProximityPoint>("m_Socket", socket);
+            go.Add<SocketProximityPoint>("m_Socket", socket, "m_Moveable", parent.GetComponent<Moveable>());
             go.Add<DetachOnGrab>("m_Socket", socket);
+            go.Add<SocketAudio>("m_Socket", socket, "m_AttachAudio", Sound("Snap"), "m_DetachAudio", Sound("Unsnap"));
             return socket;
         }
 
@@ -241,6 +243,7 @@ namespace Playset
         public GameObject Sound(string clip)
         {
             var sounds = Managers.Find("Sounds") ?? SceneKit.Make("Sounds", Managers).transform;
+            if (sounds.Find(clip)) return sounds.Find(clip).gameObject;
             var go = SceneKit.Make(clip, sounds);
             go.Add<AudioSource>().clip = new AudioClip(clip);
             return go;

@@ -9,7 +9,7 @@ namespace CalterelNavigation
     /// Brings scenes in one at a time. The outgoing scene is told it will go out and stays,
     /// covered, for half a second; then it is unloaded (its root object destroyed), the new scene
     /// is loaded and told it will come in, and half a second later the transition is over and it
-    /// is told it did. IsBusy is true meanwhile.
+    /// is told it did. IsBusy is true meanwhile, and a request made then is ignored.
     /// </summary>
     public class SceneNavigator : MonoBehaviour
     {
@@ -29,6 +29,7 @@ namespace CalterelNavigation
         /// </summary>
         public void NavigateToScene(Func<SceneController> loadScene)
         {
+            if (IsBusy) return;
             StartCoroutine(Navigate(loadScene, new SceneTransition()));
         }
 

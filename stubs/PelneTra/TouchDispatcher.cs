@@ -60,15 +60,21 @@ namespace PelneTra
             foreach (Touch touch in m_Touches.Values) touch.PreviousPosition = touch.Position;
             var queue = m_Queue.ToArray();
             m_Queue.Clear();
+            // An exception in a handler is logged, as the engine does for messages, and the
+            // frame goes on.
             foreach (var (phase, finger, position) in queue)
             {
-                if (phase == Phase.Began) Begin(m_Touches[finger] = new Touch(finger, position));
-                else if (m_Touches.TryGetValue(finger, out Touch touch))
+                try
                 {
-                    if (phase == Phase.Moved) touch.MoveTo(position);
-                    else m_Touches.Remove(finger);
-                    Dispatch(phase, touch);
+                    if (phase == Phase.Began) Begin(m_Touches[finger] = new Touch(finger, position));
+                    else if (m_Touches.TryGetValue(finger, out Touch touch))
+                    {
+                        if (phase == Phase.Moved) touch.MoveTo(position);
+                        else m_Touches.Remove(finger);
+                        Dispatch(phase, touch);
+                    }
                 }
+                catch (Exception e) { Debug.LogException(e); }
             }
         }
 

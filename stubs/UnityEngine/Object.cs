@@ -132,11 +132,13 @@ namespace UnityEngine
 
         // As documented: only components on active GameObjects are returned.
         public T GetComponentInParent<T>() => GetComponentsInParent<T>().FirstOrDefault();
-        public T[] GetComponentsInParent<T>()
+        public T GetComponentInParent<T>(bool includeInactive) => GetComponentsInParent<T>(includeInactive).FirstOrDefault();
+        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
+        public T[] GetComponentsInParent<T>(bool includeInactive)
         {
             var list = new List<T>();
             for (Transform t = m_Transform; t != null; t = t.m_Parent)
-                if (t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.m_Components.OfType<T>());
+                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.m_Components.OfType<T>());
             return list.ToArray();
         }
     }
@@ -158,6 +160,7 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
+        public T GetComponentInParent<T>(bool includeInactive) => m_GameObject.GetComponentInParent<T>(includeInactive);
         public T[] GetComponentsInParent<T>() => m_GameObject.GetComponentsInParent<T>();
 
         // Brings OnEnable/OnDisable in line with the enabled and active state.

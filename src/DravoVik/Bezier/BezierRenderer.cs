@@ -34,15 +34,16 @@ namespace DravoVik.Bezier
         }
 
         /// <summary>
-        /// The curve's derivative at t; not normalized.
+        /// The curve's derivative at t, turned into world space as the curve is turned; not
+        /// normalized.
         /// </summary>
         public Vector2 TangentAt(float t)
         {
             float s = 1f - t;
 
-            return 3f * s * s * (m_StartHandle - m_Start)
+            return transform.TransformVector(3f * s * s * (m_StartHandle - m_Start)
                 + 6f * s * t * (m_EndHandle - m_StartHandle)
-                + 3f * t * t * (m_End - m_EndHandle);
+                + 3f * t * t * (m_End - m_EndHandle));
         }
     }
 }

@@ -58,10 +58,14 @@ namespace DravoVik.Core
                 {
                     m_Anchors = new Dictionary<Type, AlignableAnchor>();
                     // Built once on first use and keyed by exact type. Two anchors of one type
-                    // make Add throw, and anchors added later are never seen.
+                    // make Add throw, and anchors added later are never seen. The anchors of a
+                    // piece riding on this one are that piece's own.
                     foreach (var anchor in GetComponentsInChildren<AlignableAnchor>(true))
                     {
-                        m_Anchors.Add(anchor.GetType(), anchor);
+                        if (anchor.GetComponentInParent<Alignable>(true) == this)
+                        {
+                            m_Anchors.Add(anchor.GetType(), anchor);
+                        }
                     }
                 }
                 return m_Anchors;

@@ -1,15 +1,19 @@
+using System.Collections.Generic;
 using DravoVik.Core;
 using DravoVik.Eating;
 using DravoVik.Flooring;
 using DravoVik.Panning;
 using DravoVik.Pieces;
 using UnityEngine;
+using Touch = PelneTra.Touch;
 
 namespace DravoVik.Sockets
 {
     //
     // Controls dragging and flooring behaviors for all children pieces when
-    // the socket is mounted.
+    // the socket is mounted, and offers a piece that a finger has let go to the
+    // acceptors until it lands: a near free socket takes it, or an open mouth
+    // eats it.
     //
     public class PieceDragger :
         MonoBehaviour,
@@ -31,6 +35,8 @@ namespace DravoVik.Sockets
         [Range(-100, 100)]
         [SerializeField]
         private int m_AcceptorPriority;
+
+        private HashSet<ISocketable> m_LetGoPieces;
 
         //
         // ISocketDriver
@@ -92,12 +98,50 @@ namespace DravoVik.Sockets
         {
             SocketManager.Instance.AddDriver(this);
             SocketManager.Instance.AddAcceptor(this);
+            SubscribeToSocket(Socket);
         }
 
         private void OnDisable()
         {
             SocketManager.Instance.RemoveDriver(this);
             SocketManager.Instance.RemoveAcceptor(this);
+            UnsubscribeFromSocket(Socket);
+        }
+
+        private void OnAttach(Socket socket, ISocketable piece)
+        {
+            GrabbableUtil.AddReleaseAction(piece, OnRelease);
+        }
+
+        private void OnDetach(Socket socket, ISocketable piece)
+        {
+            GrabbableUtil.RemoveReleaseAction(piece, OnRelease);
+            LetGoPieces.Remove(piece);
+        }
+
+        // Only a piece that a finger has let go is offered: one that a ride throws here flies on.
+        private void OnRelease(Grabbable grabbable, Touch touch)
+        {
+            LetGoPieces.Add(grabbable.GetComponentInParent<ISocketable>());
+        }
+
+        private void SubscribeToSocket(Socket socket)
+        {
+            UnsubscribeFromSocket(socket);
+            if (socket)
+            {
+                socket.OnDidAttach += OnAttach;
+                socket.OnDidDetach += OnDetach;
+            }
+        }
+
+        private void UnsubscribeFromSocket(Socket socket)
+        {
+            if (socket)
+            {
+                socket.OnDidAttach -= OnAttach;
+                socket.OnDidDetach -= OnDetach;
+            }
         }
 
         //
@@ -137,6 +181,15 @@ namespace DravoVik.Sockets
             }
         }
 
+        private HashSet<ISocketable> LetGoPieces
+        {
+            get
+            {
+                m_LetGoPieces = m_LetGoPieces ?? new HashSet<ISocketable>();
+                return m_LetGoPieces;
+            }
+        }
+
         //
         // Dragging & Flooring
         //
@@ -145,7 +198,10 @@ namespace DravoVik.Sockets
         {
             DragPiece(piece, boundary);
             FloorPiece(piece);
-            OfferPiece(piece);
+            if (LetGoPieces.Contains(piece))
+            {
+                OfferPiece(piece);
+            }
         }
 
         private void DragPiece(ISocketable piece, Vector2 boundary)
@@ -209,8 +265,6 @@ namespace DravoVik.Sockets
 
         private void OfferPiece(ISocketable piece)
         {
-            // A piece still free after flooring is offered to the acceptors again, so one that is
-            // let go near a free socket snaps in.
             Socket socket = piece.Socketable.Socket == Socket
                 ? SocketManager.Instance.FindAcceptingSocket(piece)
                 : null;
@@ -227,18 +281,20 @@ namespace DravoVik.Sockets
             }
         }
 
-        // Food let go over an open mouth (a mouth in the eater map, found within a unit each side)
-        // is eaten, and goes back to its pool.
+        // Food let go over an open mouth (a mouth in the eater map, found within a unit each side,
+        // that no blocker in front of it keeps from eating) is eaten, and goes back to its pool.
         private void FeedPiece(ISocketable piece)
         {
             EaterMap map = GetComponentInParent<EaterMap>();
+            SocketBlockerMap blockers = GetComponentInParent<SocketBlockerMap>();
             Collider2D body = piece.Moveable.GetComponent<Collider2D>();
             if (map && body && !piece.IsGrabbed() && EdibleUtil.IsEdible(piece))
             {
                 Vector2 position = piece.Moveable.Position;
                 foreach (IEater eater in map.GetEaters(position + Vector2.left, position + Vector2.right))
                 {
-                    if (body.OverlapPoint(eater.Position))
+                    if (body.OverlapPoint(eater.Position)
+                        && !(blockers && blockers.IsEaterBlocked(eater.Position, eater.MouthLayer.Rank)))
                     {
                         eater.Eat(piece as IEdible);
                         PieceManager.Instance.StashPiece(piece as IPiece);

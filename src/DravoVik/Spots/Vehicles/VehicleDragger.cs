@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using DravoVik.Core;
 using DravoVik.Panning;
 using DravoVik.Sockets;
-using Touch = PelneTra.Touch;
+using PelneTra;
 
 namespace DravoVik.Spots.Vehicles
 {

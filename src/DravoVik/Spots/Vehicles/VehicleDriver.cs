@@ -25,7 +25,10 @@ namespace DravoVik.Spots.Vehicles
       Dragger.UpdateDragger();
       Mover.UpdateMover();
       UpdateSuspension();
-      foreach (VehiclePipeDriver pipe in Pipes) pipe.UpdatePipe(Mover.Velocity);
+      foreach (VehiclePipeDriver pipe in Pipes)
+      {
+        pipe.UpdatePipe(Mover.Velocity);
+      }
     }
     public int DriverPriority { get { return 0; } }
     #endregion

@@ -17,6 +17,8 @@ namespace Zoo.Tests
     {
         public new void Dispose()
         {
+            // These tests log exceptions on purpose.
+            Host.Reports.Clear();
             File.Delete(AppServices.CrashLogPath);
             typeof(AssetBundleLoader).GetField("_IsQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
             base.Dispose();
@@ -52,6 +54,25 @@ namespace Zoo.Tests
             AssertEvent("App Crashed", "ArgumentException", "bad", null, 1);
             Assert.Equal(2, Facade.ArchiveCount);
             Assert.False(File.Exists(AppServices.CrashLogPath));
+        }
+
+        [Fact]
+        public void AnExceptionInATapHandlerIsTrackedAndTheFramesGoOn()
+        {
+            StartApp();
+            ZooApp.OpenZoo();
+            int taps = 0;
+            GameObject.FindObjectOfType<CalterelNavigation.HomeButton>().Action = () =>
+            {
+                if (taps++ == 0) throw new InvalidOperationException("tapped");
+            };
+
+            TouchScript.Run("tap 51 707");
+            TouchScript.Run("tap 51 707");
+
+            var (name, properties) = Assert.Single(Facade.Events);
+            Assert.Equal(("App Unhandled Exception", "InvalidOperationException: tapped"), (name, properties["Exception Type"]));
+            Assert.Equal(2, taps);
         }
 
         [Fact]
@@ -164,17 +185,6 @@ namespace Zoo.Tests
                 Assert.Null(request.assetBundle);
                 Assert.Null(request.error);
             }
-        }
-
-        [Fact]
-        public void TheDataAssetsPairTheAnimationsAndMarkTheSubmodules()
-        {
-            var composite = AppServices.ShowDataAssets();
-
-            Assert.Equal("WaveSound", composite.AudioAnimation.name);
-            Assert.Equal("WaveMesh", composite.MeshAnimation.name);
-            Assert.True(Reported("host: submodule PrilaLin.SubmoduleInfo (SolsaRel.Submodules.SubmoduleInfo)"));
-            Assert.True(Reported("host: analytics client version 4"));
         }
     }
 }

@@ -22,25 +22,28 @@ namespace Zoo.Tests
         }
 
         [Fact]
-        public void TappingHomeGoesBackToTheHubAndDeactivatesThePack()
+        public void TappingHomeGoesBackToTheHubOnceAndDeactivatesThePack()
         {
             ZooApp.Start();
             ZooApp.OpenZoo();
 
             TouchScript.Run("tap 51 707");
             Assert.True(Layer.IsLayerRegistrationDisabled);
+            // A second tap while the transition runs is ignored.
+            Host.Step(5);
+            TouchScript.Run("tap 51 707");
             ZooApp.Settle();
 
-            Assert.Equal("Hub", GameObject.FindObjectOfType<SceneController>().name);
+            Assert.Equal("Hub", Assert.Single(GameObject.FindObjectsOfType<SceneController>()).name);
             Assert.False(Layer.IsLayerRegistrationDisabled);
         }
 
         [Fact]
-        public void WithoutANavigatorTheHomeTapDoesNothing()
+        public void WithoutAProjectNavigatorTheHomeTapDoesNothing()
         {
             ZooApp.Start();
             ZooApp.OpenZoo();
-            Object.DestroyImmediate(ZooApp.Navigator.gameObject);
+            Object.DestroyImmediate(ZooApp.Navigator);
 
             TouchScript.Run("tap 51 707");
             ZooApp.Settle();

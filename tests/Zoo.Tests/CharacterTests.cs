@@ -109,6 +109,7 @@ namespace Zoo.Tests
             Assert.Equal("FaceReaction", State(scene.Hippo));
             Assert.Equal(1, Heard("Happy", "Laugh", "Wink"));
             Assert.True(body.StretchDistance > 0.01f);
+            Assert.True(scene.Hippo.transform.Find("Head/Variants/Blush").gameObject.activeSelf);
             Host.Step(100);
             Assert.Equal("Idle", State(scene.Hippo));
         }
@@ -141,6 +142,10 @@ namespace Zoo.Tests
 
             Assert.Equal("Sleep", State(scene.Hippo));
             Assert.DoesNotContain("audio: stop Snore", Host.Reports);
+            // Asleep, it puffs up and down.
+            var body = scene.Hippo.transform.Find("Body").GetComponent<Stretchable>();
+            var puffs = Enumerable.Range(0, 120).Select(_ => { Host.Step(); return body.StretchDistance; }).ToArray();
+            Assert.True(puffs.Max() > 0.01f && puffs.Min() < -0.01f, puffs.Min() + " " + puffs.Max());
             Touch("tap", sun);
             Assert.Equal("Idle", State(scene.Hippo));
             Assert.Contains("audio: stop Snore", Host.Reports);
@@ -179,8 +184,8 @@ namespace Zoo.Tests
                 scene.Hippo.GetComponentInChildren<ProximityAudioBehaviour>()];
             float near = snore.Volume;
 
-            scene.PanTo(-5f);
-            Host.Step(2);
+            PanTo(-5f);
+            Host.Step();
 
             Assert.True(near > 0.5f);
             Assert.True(snore.Volume < near / 2f);
@@ -270,6 +275,9 @@ namespace Zoo.Tests
 
             Assert.Equal(rope.Transform.TransformPoint(rope.GetBezierPoint(0.5f)).x, scene.VineSeat.transform.position.x, 3);
             Assert.True(seats.Max(p => p.x) - seats.Min(p => p.x) > 0.001f);
+            // The curve is level at its middle, so the seat tilts as the swaying rope turns.
+            Assert.NotEqual(0f, rope.Transform.eulerAngles.z, 1);
+            Assert.Equal(rope.Transform.eulerAngles.z, scene.VineSeat.transform.eulerAngles.z, 2);
 
             var hat = scene.Parrot.transform.Find("Hat");
             var head = scene.Parrot.transform.Find("Head").GetComponent<Rotatable>();
@@ -331,11 +339,14 @@ namespace Zoo.Tests
             Host.Step(60);
             Assert.DoesNotContain("audio: play Plop", Host.Reports);
 
-            var second = PieceManager.Instance.GetPiece(typeof(Zoo.Tomato).AssemblyQualifiedName) as Piece;
-            scene.Ground.Attach(second);
-            second.Moveable.Position = Near(1.5f, 0f);
+            // The stall's apple is food too: taken there, it is carried over while the view goes back.
+            PanTo(7.5f);
+            var apple = (Piece)scene.StallSlot.GetFirstContent();
+            Hold(apple, Centre(apple) + Vector2.up);
+            PanTo(-13f);
+            Host.Step(60);
+            Touch("move 1", Mouth, 30);
             Host.Step(30);
-            Hold(second, Mouth);
             TouchScript.Run("up 1");
             Host.Step(60);
             Assert.Contains("audio: play Plop", Host.Reports);

@@ -48,7 +48,7 @@ namespace Zoo.Tests
             // The machine stashes the coin it swaps; the coin goes back to stock and out again.
             Piece coin = OnGround("Coin");
             Assert.Equal(2, m_Scene.Coins.Supply);
-            DropInto(coin, m_Scene.Tray);
+            Carry(coin, m_Scene.Tray);
             Host.Step(70);
             Assert.Equal(3, m_Scene.Coins.Supply);
             Assert.False(coin.gameObject.activeInHierarchy);
@@ -125,7 +125,7 @@ namespace Zoo.Tests
             Ready();
             Piece coin = OnGround("Coin");
             float rest = m_Scene.Tray.Position.y;
-            DropInto(coin, m_Scene.Tray);
+            Carry(coin, m_Scene.Tray);
             Assert.Same(m_Scene.Tray, coin.Socketable.Socket);
             Assert.Contains("audio: play Clink", Host.Reports);
             // The coin's landing pushes the tray down on its spring.
@@ -153,7 +153,7 @@ namespace Zoo.Tests
             var cupcake = (Piece)m_Scene.Pedestal.GetFirstContent();
             var crown = (Piece)cupcake.Socket.GetFirstContent();
             Assert.Equal("HatCrown", crown.name);
-            DropInto(cupcake, m_Scene.Tray);
+            Carry(cupcake, m_Scene.Tray);
             // The tray settles from the landing, within the delay, before the finger holds on.
             Host.Step(35);
 
@@ -174,7 +174,7 @@ namespace Zoo.Tests
         {
             Ready();
             Piece apple = Slotted();
-            DropInto(apple, m_Scene.Tray);
+            Carry(apple, m_Scene.Tray);
             Host.Step(70);
             Assert.Same(apple, m_Scene.Tray.GetFirstContent());
             Assert.DoesNotContain("audio: play Clink", Host.Reports);
@@ -182,13 +182,34 @@ namespace Zoo.Tests
             // A coin plucked out half way through its delay stays a coin.
             TakeOut(apple);
             Piece coin = OnGround("Coin");
-            DropInto(coin, m_Scene.Tray);
+            Carry(coin, m_Scene.Tray);
             Host.Step(20);
             TakeOut(coin);
             Host.Step(70);
             Assert.True(coin.gameObject.activeInHierarchy);
             Assert.Same(m_Scene.Ground, coin.Socketable.Socket);
             Assert.True(m_Scene.Tray.IsEmpty);
+        }
+
+        [Fact]
+        public void ACupcakeLetGoInTheAirLandsAndItsTopGoesWhereItDoes()
+        {
+            PanTo(8f);
+            var cupcake = (Piece)m_Scene.Pedestal.GetFirstContent();
+            var crown = (Piece)cupcake.Socket.GetFirstContent();
+            TakeOut(crown);
+            Host.Step(60);
+
+            // Let go in the air, it falls to the ground, never into its own top.
+            Carry(cupcake, 6.2f, -1f);
+            Host.Step(60);
+            Assert.Same(m_Scene.Ground, cupcake.Socketable.Socket);
+
+            // Its top went with it, past the stall: the crown let go beside it snaps in.
+            Vector2 top = Local(cupcake.Socket);
+            Carry(crown, top.x + 0.37f, top.y);
+            Host.Step(5);
+            Assert.Same(cupcake.Socket, crown.Socketable.Socket);
         }
 
         //
@@ -231,7 +252,7 @@ namespace Zoo.Tests
             Ready();
             WaitIdle();
             Piece parrot = m_Scene.Crackers;
-            DropInto(parrot, m_Scene.Nest);
+            Carry(parrot, m_Scene.Nest);
             Assert.Same(m_Scene.Nest, parrot.Socketable.Socket);
             Assert.Equal(new[] { -30f, 30f }, Legs().Select(l => l.RestAngle));
             Assert.Equal((-45f, 20f), (Tail().RestAngle, Tail().RotationLimit));
@@ -259,7 +280,7 @@ namespace Zoo.Tests
             TouchScript.Run("up 1");
             Host.Step(60);
 
-            DropInto(parrot, m_Scene.Tub);
+            Carry(parrot, m_Scene.Tub);
             Assert.Same(m_Scene.Tub, parrot.Socketable.Socket);
             Assert.All(Legs(), l => Assert.False(l.GetComponent<RotatingMotionReactor>().enabled || l.GetComponent<MeshRenderer>().enabled));
             Assert.Equal(new[] { -30f, 30f }, Legs().Select(l => (float)Math.Round(l.Rotatable.Degrees)));
@@ -335,8 +356,8 @@ namespace Zoo.Tests
         /// <summary>Moves the view to x 13, a second after the scene opened: the stall has grown its first piece.</summary>
         void Ready()
         {
-            m_Scene.PanTo(13f);
-            Host.Step(20);
+            PanTo(13f);
+            Host.Step(19);
         }
 
         static string Sku<T>() => typeof(T).AssemblyQualifiedName;
@@ -360,24 +381,10 @@ namespace Zoo.Tests
 
         Piece OnGround(string name) => m_Scene.Ground.GetContents().OfType<Piece>().First(p => p.name == name);
 
-        /// <summary>Grabs the piece low on its body and drags it up and away, then lets go.</summary>
+        /// <summary>Carries the piece up and away, then lets go.</summary>
         void TakeOut(Piece piece)
         {
-            Vector2 from = piece.Moveable.Position + new Vector2(0f, 0.2f);
-            Touch("down 1", from);
-            Touch("move 1", from + new Vector2(1f, 2.5f), 20);
-            TouchScript.Run("up 1");
-        }
-
-        /// <summary>Drags the piece to just above the socket, holds it still, then lets go.</summary>
-        void DropInto(Piece piece, Socket socket)
-        {
-            Touch("down 1", piece.Moveable.Position + new Vector2(0f, 0.2f));
-            Touch("move 1", socket.Position + new Vector2(0f, 1.5f), 10);
-            Touch("move 1", socket.Position + new Vector2(0f, 0.5f), 20);
-            Host.Step(5);
-            TouchScript.Run("up 1");
-            Host.Step(5);
+            Carry(piece, Local(piece).x + 1f, Local(piece).y + 2.5f);
         }
     }
 }

@@ -60,11 +60,14 @@ namespace Zoo.Tests
         //
 
         [Fact]
-        public void LetGoAboveTheSeatItSnapsInByItsButtAndTheSnapSpinsThePinwheel()
+        public void LetGoAboveTheSeatItSnapsInByItsButtWithASoundAndTheSnapSpinsThePinwheel()
         {
-            DropGiraffeOnSeat();
+            Host.Reports.Clear();
+            Carry(m_Giraffe, 2f, -2.2f);
+            Host.Step(60);
 
             Assert.Same(m_Scene.Seat, m_Giraffe.Socketable.Socket);
+            Assert.Equal(new[] { "audio: play Snap" }, Host.Reports.Where(r => r.StartsWith("audio:")));
             Assert.True(m_Scene.Seat.Position == (Vector2)m_Giraffe.GetComponentInChildren<ButtAnchor>().transform.position);
             Assert.True(m_Giraffe.Moveable.Velocity == Vector2.zero);
             // The snap moved the giraffe down; the stool's force router turned that into a push.
@@ -89,7 +92,8 @@ namespace Zoo.Tests
         public void AnOccupiedSeatTakesNoOtherPiece()
         {
             m_Scene.Seat.Attach(m_Scene.Pear);
-            DropGiraffeOnSeat();
+            Carry(m_Giraffe, 2f, -2.2f);
+            Host.Step(60);
 
             Assert.Same(m_Scene.Ground, m_Giraffe.Socketable.Socket);
             Assert.Same(m_Scene.Seat, m_Scene.Pear.Socketable.Socket);
@@ -135,6 +139,12 @@ namespace Zoo.Tests
             Touch("move 2", -3f, -0.5f, 10);
             Host.Step(20);
             Assert.True(m_Scene.Pear.Moveable.Position.x > -3.2f);
+
+            // Let go at the branch, it does not go back behind the leaves.
+            Touch("up 2");
+            Carry(m_Scene.Pear, -5f, 0.5f);
+            Host.Step(90);
+            Assert.Same(m_Scene.Ground, m_Scene.Pear.Socketable.Socket);
         }
 
         //
@@ -169,8 +179,8 @@ namespace Zoo.Tests
         public void PanningPastTheEndGivesAtMostItsBleedAndSpringsBack()
         {
             m_Scene.PanTo(28f);
-            Touch("down 0", 6f, 3f);
-            Touch("move 0", -6f, 3f, 30);
+            Touch("down 0", 34f, 3f);
+            Touch("move 0", 22f, 3f, 30);
             Assert.InRange(m_Scene.Pan.Moveable.Position.x, -31.01f, -30.2f);
 
             Touch("up 0");
@@ -205,7 +215,8 @@ namespace Zoo.Tests
         {
             Assert.Equal("Plain", Shown(m_Scene.Cushion));
 
-            DropGiraffeOnSeat();
+            Carry(m_Giraffe, 2f, -2.2f);
+            Host.Step(60);
             Assert.Equal("Dotted", Shown(m_Scene.Cushion));
         }
 
@@ -234,7 +245,8 @@ namespace Zoo.Tests
                 Assert.Equal("Red", Shown(m_Scene.Petals));
             }
 
-            DropGiraffeOnSeat();
+            Carry(m_Giraffe, 2f, -2.2f);
+            Host.Step(60);
             float degrees = m_Scene.Pinwheel.Degrees;
             int passes = -(int)Mathf.Floor(degrees / 45f);
             Assert.True(passes >= 1);
@@ -265,8 +277,7 @@ namespace Zoo.Tests
             Touch("up 1");
             Host.Step(60);
             Host.Reports.Clear();
-            m_Scene.PanTo(-20f);
-            Host.Step(1);
+            PanTo(-20f);
             Assert.All(Host.Reports.Where(r => r.StartsWith("draw:")), r => Assert.InRange(DrawnX(r), -6.7f, 6.7f));
             Assert.DoesNotContain("draw: SocketHint at (22.0, -2.7)", Host.Reports);
         }
@@ -274,27 +285,6 @@ namespace Zoo.Tests
         //
         // Helpers
         //
-
-        /// <summary>Runs a touch command at the screen point of a world point.</summary>
-        void Touch(string command, float x, float y, int frames = 1)
-        {
-            Touch(command, new Vector2(x, y), frames);
-        }
-
-        void Touch(string command)
-        {
-            TouchScript.Run(command);
-        }
-
-        /// <summary>Carries the giraffe by its body to above the seat and lets it go there.</summary>
-        void DropGiraffeOnSeat()
-        {
-            Touch("down 0", -2f, -2.5f);
-            Touch("move 0", 2f, -1.3f, 20);
-            Host.Step(20);
-            Touch("up 0");
-            Host.Step(60);
-        }
 
         static string Shown(Toggle toggle)
         {

@@ -69,10 +69,12 @@ namespace Zoo.Tests
 
             Assert.Same(m_Scene.SeesawRight, m_Scene.Rhino.Socketable.Socket);
             Assert.InRange(m_Scene.SeesawBar.Degrees, -15f, -13f);
-            // At the stop the rising penguin went to the air, flying up with its seat's speed.
-            // (The socket for free pieces offers it back to the nearest free seat, its own.)
-            Assert.NotEmpty(m_Thrown);
-            Assert.All(m_Thrown, velocity => Assert.True(velocity.y > 0.1f));
+            // At the stop the rising penguin went to the air, flying up with its seat's speed, and
+            // it falls to the ground, not back into its seat.
+            Assert.Single(m_Thrown);
+            Assert.True(m_Thrown[0].y > 0.1f);
+            Host.Step(60);
+            Assert.Same(m_Scene.Ground, m_Scene.Penguin.Socketable.Socket);
         }
 
         //
@@ -321,6 +323,9 @@ namespace Zoo.Tests
             // The ropes follow the seat: each points from its top to the seat's end.
             Assert.InRange(m_Scene.SwingLeftRope.Degrees - 90f - arm.Degrees, -4f, 4f);
             Assert.InRange(m_Scene.SwingRightRope.Degrees - 90f - arm.Degrees, -4f, 4f);
+            // The monkey falls to the ground, not back into its seat.
+            Host.Step(60);
+            Assert.Same(m_Scene.Ground, m_Scene.Monkey.Socketable.Socket);
         }
 
         [Fact]
@@ -379,12 +384,6 @@ namespace Zoo.Tests
         // Helpers
         //
 
-        void PanTo(float x)
-        {
-            m_Scene.PanTo(x);
-            Host.Step();
-        }
-
         void RecordThrows(Piece rider)
         {
             m_Scene.Air.OnDidAttach += (socket, piece) => { if (piece == (object)rider) m_Thrown.Add(rider.Moveable.Velocity); };
@@ -393,39 +392,6 @@ namespace Zoo.Tests
         static float Energy(Rotatable rope)
         {
             return Pendulum.CalculateEnergy(0.01f, rope.RadialVector, rope.LinearVelocity);
-        }
-
-        Vector2 Local(Component c)
-        {
-            return m_Scene.World.InverseTransformPoint(c.transform.position);
-        }
-
-        /// <summary>
-        /// Takes a piece by its body, carries it to a point of the world layer and lets it go
-        /// there; the finger aims anew each step, as the view follows a piece held near its edge.
-        /// </summary>
-        void Carry(Piece piece, float x, float y)
-        {
-            Vector2 from = Local(piece) + new Vector2(0f, 0.2f), to = new Vector2(x, y + 0.2f);
-            Touch("down 1", from.x, from.y);
-            for (int i = 1; i <= 10; i++)
-            {
-                Vector2 point = Vector2.Lerp(from, to, Mathf.Min(1f, i / 6f));
-                Touch("move 1", point.x, point.y, 3);
-            }
-            Touch("up 1");
-        }
-
-        /// <summary>A touch command at a point of the world layer (the pan's content).</summary>
-        void Touch(string command, float x, float y, int frames = 1)
-        {
-            Vector2 screen = m_Scene.ScreenOf(m_Scene.World.TransformPoint(new Vector3(x, y, 0f)));
-            TouchScript.Run(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3}", command, screen.x, screen.y, frames));
-        }
-
-        static void Touch(string command)
-        {
-            TouchScript.Run(command);
         }
     }
 }

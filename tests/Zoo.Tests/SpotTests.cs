@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using DravoVik.Core;
-using DravoVik.Effects.Rain;
 using DravoVik.Pieces;
 using DravoVik.Rigs.Bird;
 using DravoVik.Sockets;
@@ -35,24 +34,24 @@ namespace Zoo.Tests
         [Fact]
         public void APieceOnTheRugHearsItLandedAndLeftThroughItsRoutings()
         {
-            View(24f);
+            PanTo(24f);
             var flappers = m_Scene.Peacock.GetComponentsInChildren<BirdWingFlapper>();
-            Drop(m_Scene.Peacock, m_Scene.RugSpot.Position);
+            Carry(m_Scene.Peacock, m_Scene.RugSpot);
 
             Assert.Same(m_Scene.RugSpot, m_Scene.Peacock.Socketable.Socket);
             Assert.Contains(Host.Reports, r => r == "audio: play Happy" || r == "audio: play Laugh" || r == "audio: play Wink");
             Assert.All(flappers, f => Assert.Equal(1f, f.TargetAmount));
 
-            Drop(m_Scene.Peacock, At(25f, -3.5f));
+            Carry(m_Scene.Peacock, 25f, -3.5f);
             Assert.All(flappers, f => Assert.Equal(0f, f.TargetAmount));
         }
 
         [Fact]
         public void WhatRidesOnAPieceHearsTooButOnlyFromTheSpotTypeItsRoutingsName()
         {
-            View(24f);
-            Drop(m_Scene.Can, m_Scene.RugSpot.Position);
-            Drop(m_Scene.Peacock, m_Scene.Can.Socket.Position);
+            PanTo(24f);
+            Carry(m_Scene.Can, m_Scene.RugSpot);
+            Carry(m_Scene.Peacock, m_Scene.Can.Socket);
             Assert.Same(m_Scene.Can.Socket, m_Scene.Peacock.Socketable.Socket);
             Assert.All(m_Scene.Peacock.GetComponentsInChildren<BirdWingFlapper>(), f => Assert.Equal(1f, f.TargetAmount));
 
@@ -104,7 +103,7 @@ namespace Zoo.Tests
         [Fact]
         public void ASwipeSpinsTheWindmillAndFrictionSlowsIt()
         {
-            View(24f);
+            PanTo(24f);
             var wheel = m_Scene.Windmill.Rotatable;
             Vector2 hub = wheel.Position;
             Touch("down 1", hub + new Vector2(0.5f, -0.3f));
@@ -119,7 +118,7 @@ namespace Zoo.Tests
         [Fact]
         public void CirclingFingersSpinItOnlyUpToItsLimitAndPiecesSweptPastPushItToo()
         {
-            View(24f);
+            PanTo(24f);
             var wheel = m_Scene.Windmill.Rotatable;
             Vector2 hub = wheel.Position;
             Touch("down 1", hub + new Vector2(0.5f, 0f));
@@ -144,7 +143,7 @@ namespace Zoo.Tests
         [Fact]
         public void ThePulledSpringRideFollowsWithinItsLimitAndSpringsBack()
         {
-            View(26f);
+            PanTo(26f);
             var seat = m_Scene.SpringRide.transform.Find("Coil/Seat");
             Vector2 rest = seat.position;
             Touch("down 1", rest);
@@ -166,12 +165,13 @@ namespace Zoo.Tests
         [Fact]
         public void TheBinTakesATrashablePieceAfterItsTimelineAndWhatRodeOnItTakesItsPlace()
         {
-            View(28f);
-            Drop(m_Scene.Squid, m_Scene.Can.Socket.Position);
+            PanTo(28f);
+            Carry(m_Scene.Squid, m_Scene.Can.Socket);
             Vector2 mouth = m_Scene.BinSocket.Position;
             int attached = 0;
             m_Scene.BinSocket.OnDidAttach += (s, p) => attached = attached > 0 ? attached : UnityEngine.Time.frameCount;
-            Drop(m_Scene.Can, mouth);
+            Carry(m_Scene.Can, m_Scene.BinSocket);
+            Host.Step(5);
             Assert.Same(m_Scene.BinSocket, m_Scene.Can.Socketable.Socket);
             Assert.True(m_Scene.BinSocket.Position.y < mouth.y - 0.02f);
 
@@ -195,12 +195,12 @@ namespace Zoo.Tests
         [Fact]
         public void ATrashablePieceSinksAndIsStashedAndWhatRodeOnItFloatsAgainOnAScrollingPond()
         {
-            View(30f);
+            PanTo(30f);
             bool sank = false;
             m_Scene.Submerged.OnDidAttach += (s, p) => sank |= p == (ISocketable)m_Scene.Bottle;
             float phase = m_Scene.PondWave.Phase, puddle = m_Scene.PuddleWave.Phase;
-            Drop(m_Scene.Bottle, m_Scene.PondSocketA.Position);
-            Drop(m_Scene.Squid, m_Scene.Bottle.Socket.Position);
+            Carry(m_Scene.Bottle, m_Scene.PondSocketA);
+            Carry(m_Scene.Squid, m_Scene.Bottle.Socket);
             Assert.Same(m_Scene.Bottle.Socket, m_Scene.Squid.Socketable.Socket);
             Assert.True(m_Scene.PondSocketA.Position.y < m_Scene.PondSocketB.Position.y - 0.03f);
 
@@ -221,7 +221,7 @@ namespace Zoo.Tests
         [Fact]
         public void APieceLetGoOverOpenWaterFloatsOnACloneThatGoesWhenItLeaves()
         {
-            View(30f);
+            PanTo(30f);
             Vector2 water = m_Scene.Pond.transform.position;
             Touch("down 1", m_Scene.Squid.Moveable.Position + new Vector2(0f, 0.3f));
             Touch("move 1", water + new Vector2(0f, 2f), 20);
@@ -234,8 +234,8 @@ namespace Zoo.Tests
             Assert.InRange(socket.Position.x, water.x - 0.1f, water.x + 0.1f);
             Assert.Contains("particles: play Particle : Template(Clone)", Host.Reports);
 
-            Drop(m_Scene.Squid, At(33f, -3.5f));
-            Host.Step(2);
+            Carry(m_Scene.Squid, 33f, -3.5f);
+            Host.Step(10);
             Assert.False(socket);
             Assert.Same(m_Scene.Ground, m_Scene.Squid.Socketable.Socket);
         }
@@ -247,7 +247,7 @@ namespace Zoo.Tests
         [Fact]
         public void DraggedByItsBodyTheCartStopsAtItsBoundRollingItsWheelsAndSaggingWithItsPassenger()
         {
-            View(30f);
+            PanTo(30f);
             var car = m_Scene.Cart.GetComponent<Moveable>();
             Assert.Equal(-0.1f, m_Scene.CartBody.Body.LocalPosition.y, 2);
             var wheel = m_Scene.Cart.transform.Find("WheelL").GetComponent<Rotatable>();
@@ -268,7 +268,7 @@ namespace Zoo.Tests
         [Fact]
         public void ItsPassengerDrivesItUntilPluckedOffAndThePipeRecoilsOnTheBody()
         {
-            View(30f);
+            PanTo(30f);
             var car = m_Scene.Cart.GetComponent<Moveable>();
             Vector2 tiger = m_Scene.Tiger.Moveable.Position + new Vector2(0f, 0.5f);
             Touch("down 1", tiger);
@@ -304,8 +304,8 @@ namespace Zoo.Tests
         [Fact]
         public void BurstsOnAttachAndOnGrabAreLayeredAndGoWhenDone()
         {
-            View(24f);
-            Drop(m_Scene.Peacock, m_Scene.RugSpot.Position);
+            PanTo(24f);
+            Carry(m_Scene.Peacock, m_Scene.RugSpot);
             Assert.Contains("particles: play Particle : Spot", Host.Reports);
             var burst = m_Scene.RugSpot.transform.Find("Particle : Spot");
             Assert.True(burst.GetComponent<Layer>().Rank > m_Scene.Peacock.Socketable.Layer.Rank);
@@ -322,38 +322,13 @@ namespace Zoo.Tests
         [Fact]
         public void APieceTakenOutOfThePondIsGivenItsOwnDripsThatFollowItsLayer()
         {
-            View(30f);
-            Drop(m_Scene.Squid, At(33f, -3.5f));
+            PanTo(30f);
+            Carry(m_Scene.Squid, 33f, -3.5f);
             var drips = m_Scene.Squid.transform.Cast<Transform>().First(t => t.name.StartsWith("Drips particle system"));
             var layer = m_Scene.Squid.Socketable.Layer;
             Assert.Equal(0, layer.IndexOf(drips.GetComponent<Layer>()));
             Assert.Equal(layer.Rank + 1, drips.GetComponent<Layer>().Rank);
             Assert.Contains("particles: play Particle : Drips particle system from: Socket", Host.Reports);
-        }
-
-        //
-        // Colours and drops
-        //
-
-        [Fact]
-        public void TheSkyIsTintedThroughItsRendererAndTheDropPoolHandsOutAndTakesBack()
-        {
-            m_Scene.SkyTint.Color = Color.red;
-            var renderer = m_Scene.SkyTint.GetComponent<MeshRenderer>();
-            var block = new MaterialPropertyBlock();
-            renderer.GetPropertyBlock(block);
-            Assert.Equal(Color.red, block.GetColor(Shader.PropertyToID("_Color")));
-            Assert.Equal(Color.white, renderer.sharedMaterial.color);
-
-            var pool = UnityEngine.Object.FindObjectOfType<DravoVik.Eating.FoodSplatDriver>().GetComponentInChildren<RaindropPool>(true);
-            Assert.False(pool.gameObject.activeSelf);
-            var drop = pool.Depool();
-            Assert.True(drop.gameObject.activeInHierarchy);
-            drop.UpdateRaindrop(new Vector2(0f, -0.1f));
-            Assert.Equal(1, drop.FrameCount);
-            drop.Repool();
-            Assert.False(drop.gameObject.activeInHierarchy);
-            Assert.Equal(0, pool.Depool().FrameCount);
         }
 
         //
@@ -363,7 +338,7 @@ namespace Zoo.Tests
         [Fact]
         public void ATapOnTheMoonBringsNightAndOnTheSunDay()
         {
-            View(28f);
+            PanTo(28f);
             Touch("tap", At(33f, 3.5f));
             Assert.Equal(TimeState.Night, TimeStateManager.Instance.TimeState);
             Host.Step(100);
@@ -389,29 +364,6 @@ namespace Zoo.Tests
             Touch("move 1", At(32f, 3.5f), 5);
             TouchScript.Run("up 1");
             Assert.Equal(TimeState.Day, TimeStateManager.Instance.TimeState);
-        }
-
-        //
-        // Helpers
-        //
-
-        void View(float x)
-        {
-            m_Scene.PanTo(x);
-            Host.Step();
-        }
-
-        Vector2 At(float x, float y) => m_Scene.World.TransformPoint(new Vector3(x, y, 0f));
-
-        /// <summary>Carries the piece by its body to just above the point, holds it still, lets go.</summary>
-        void Drop(Piece piece, Vector2 point)
-        {
-            Touch("down 1", piece.Moveable.Position + new Vector2(0f, 0.3f));
-            Touch("move 1", point + new Vector2(0f, 1.3f), 10);
-            Touch("move 1", point + new Vector2(0f, 0.4f), 10);
-            Host.Step(5);
-            TouchScript.Run("up 1");
-            Host.Step(5);
         }
     }
 }

@@ -313,7 +313,7 @@ namespace Playset
                 "m_ProximityAudio", new AudioProximityPoint { Moveable = moveable });
             var slow = sleep.Add<Breathe>("m_MotionTarget", moveable, "m_Amp", new Vector2(0f, 1f), "m_AmpScale", 0.004f,
                 "m_Freq", Vector2.one, "m_FreqScale", 0.25f);
-            var puff = sleep.Add<PeriodicForce>("m_AxisAngle", 90f, "m_Amp", 0.004f, "m_Freq", 0.25f, "m_DutyCycle", 0.2f);
+            var puff = sleep.Add<PeriodicForce>("m_AxisAngle", 90f, "m_Amp", 0.006f, "m_Freq", 0.25f, "m_DutyCycle", 0.2f);
             SceneKit.Make("Puff", sleep.transform).Add<ForceRouting>("m_Target", stretch);
             Compound(sleep, sleep.GetComponent<FaceBehaviour>(), snore, slow, puff);
 

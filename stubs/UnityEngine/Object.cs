@@ -201,6 +201,7 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine)
         {
+            if (!this) throw new NullReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
             if (!gameObject.activeInHierarchy)
             {
                 Debug.LogErrorFormat(this, "Coroutine couldn't be started because the game object '{0}' is inactive!", name);

@@ -142,10 +142,10 @@ namespace Zoo.Tests
 
             Assert.Equal("Sleep", State(scene.Hippo));
             Assert.DoesNotContain("audio: stop Snore", Host.Reports);
-            // Asleep, it puffs up and down.
+            // Asleep, it puffs up and down, more than its slow breath stretches it.
             var body = scene.Hippo.transform.Find("Body").GetComponent<Stretchable>();
             var puffs = Enumerable.Range(0, 120).Select(_ => { Host.Step(); return body.StretchDistance; }).ToArray();
-            Assert.True(puffs.Max() > 0.01f && puffs.Min() < -0.01f, puffs.Min() + " " + puffs.Max());
+            Assert.True(puffs.Max() > 0.015f && puffs.Min() < -0.015f, puffs.Min() + " " + puffs.Max());
             Touch("tap", sun);
             Assert.Equal("Idle", State(scene.Hippo));
             Assert.Contains("audio: stop Snore", Host.Reports);

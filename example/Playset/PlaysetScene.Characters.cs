@@ -231,8 +231,8 @@ namespace Playset
         ///         the head), Look (face Looking or Hungry, LookBehaviour, focuser,
         ///         LookTargetDefocuser), EatReaction (face Chomp with its voice, LerpingForce on the
         ///         body, timeout 1 s), FaceReaction (faces Happy/Laugh/Wink at random with their
-        ///         voices, Impulse on the body, the cheeks Head/Variants Plain/Blush toggled on by
-        ///         ToggleOnBehaviour, timeout 1.5 s), Sleep (face Sleep, a Snore loop through
+        ///         voices, Impulse on the body, the cheeks Head/Variants Plain/Blush advanced by
+        ///         ToggleOnBehaviour on each reaction, timeout 1.5 s), Sleep (face Sleep, a Snore loop through
         ///         ProximityAudioBehaviour, slow Breathe, a PeriodicForce puffing the body up and
         ///         down), and BodyReaction (an Impulse on the head's ScaleSpring).
         /// Each expression has a mesh per key: "NameMouth" and "NameEyes".

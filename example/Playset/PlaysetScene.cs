@@ -243,7 +243,8 @@ namespace Playset
         public GameObject Sound(string clip)
         {
             var sounds = Managers.Find("Sounds") ?? SceneKit.Make("Sounds", Managers).transform;
-            if (sounds.Find(clip)) return sounds.Find(clip).gameObject;
+            var found = sounds.Find(clip);
+            if (found) return found.gameObject;
             var go = SceneKit.Make(clip, sounds);
             go.Add<AudioSource>().clip = new AudioClip(clip);
             return go;

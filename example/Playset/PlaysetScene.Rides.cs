@@ -106,8 +106,10 @@ namespace Playset
 
         /// <summary>
         /// A seesaw: its bar turns about the pivot as a weighted pendulum; a finger on the bar
-        /// tilts it; the seats follow the bar's dock; the bar stops at 15 degrees with a bounce,
-        /// throwing a rider rising faster than 0.1 a step into the air.
+        /// tilts it; the seats follow the bar's dock; a rider snapping into a seat pushes the bar,
+        /// with a force of at most 0.1, so a heavy rider tips it over without being thrown back
+        /// off; the bar stops at 15 degrees with a bounce, throwing a rider rising faster than 0.1
+        /// a step into the air.
         /// </summary>
         void BuildSeesaw(float x)
         {
@@ -123,7 +125,7 @@ namespace Playset
             SeesawLeft.gameObject.Add<DetachOnGrab>("m_Socket", SeesawLeft);
             SeesawRight = RideSeat("Right", seesaw.transform, 1.3f, 0.15f, typeof(ButtAnchor), dock);
             SeesawRight.gameObject.Add<DetachOnGrab>("m_Socket", SeesawRight);
-            seesaw.Add<SnappingForce>("m_ForceClamp", 1f);
+            seesaw.Add<SnappingForce>("m_ForceClamp", 0.1f);
             seesaw.Add<SeesawDriver>("m_StopAngle", 15f, "m_StopBounce", 0.3f, "m_DragStiffness", 0.3f, "m_DragDamping", 0.2f,
                 "m_EscapeVelocity", 0.1f, "m_EscapeVelocityGrabbed", 0.5f, "m_EscapeDest", Air, "m_Docks", new[] { dock });
         }

@@ -64,7 +64,8 @@ namespace Zoo.Tests
             PanTo(-31f);
             RecordThrows(m_Scene.Penguin);
 
-            Carry(m_Scene.Rhino, -32.28f, -1.9f);
+            // Held still 0.3 above the high seat and let go, the rhino snaps in.
+            Carry(m_Scene.Rhino, -32.28f, -2.2f);
             Host.Step(30);
 
             Assert.Same(m_Scene.SeesawRight, m_Scene.Rhino.Socketable.Socket);

@@ -94,6 +94,12 @@ namespace Zoo.Tests
             Assert.Equal("Idle", State(scene.Hippo));
             Assert.True(degrees.Max() - degrees.Min() > 0.5f);
             Assert.NotEqual(0f, scene.Hippo.transform.Find("Body").GetComponent<Stretchable>().StretchDistance);
+
+            // Left with no behaviour, the brain steps none, and the head comes to rest.
+            scene.Hippo.GetComponentInChildren<RigBehaviourDriver>().Behaviour = null;
+            Host.Step(300);
+            degrees = Enumerable.Range(0, 60).Select(i => { Host.Step(); return head.Degrees; }).ToArray();
+            Assert.True(degrees.Max() - degrees.Min() < 0.01f);
         }
 
         [Fact]
@@ -172,6 +178,21 @@ namespace Zoo.Tests
 
             Host.Step(120);
             Assert.Equal("CalmMouth", mouth.sharedMesh.name);
+
+            // A face with several voices for an expression plays one of them at its own volume.
+            var chatter = PlaysetScene.Expression("Chatter");
+            SceneKit.Set(chatter, "m_Voiceovers", new[] { new AudioClipWithVolume { AudioClip = new AudioClip("Hi"), Volume = 0.2f },
+                new AudioClipWithVolume { AudioClip = new AudioClip("Ho"), Volume = 0.9f } });
+            var quiet = PlaysetScene.Expression("Quiet");
+            var talker = SceneKit.Make("Talker", scene.World).Add<Face>();
+            Transform players = AudioManager.Instance.transform;
+            for (int i = 0; i < 20; i++)
+            {
+                talker.ApplyExpression(chatter);
+                var player = players.GetChild(players.childCount - 1).GetComponent<AudioPlayer>();
+                Assert.Equal(player.Source.clip.name == "Hi" ? 0.2f : 0.9f, player.Volume);
+                talker.ApplyExpression(quiet);
+            }
         }
 
         [Fact]
@@ -278,6 +299,22 @@ namespace Zoo.Tests
             // The curve is level at its middle, so the seat tilts as the swaying rope turns.
             Assert.NotEqual(0f, rope.Transform.eulerAngles.z, 1);
             Assert.Equal(rope.Transform.eulerAngles.z, scene.VineSeat.transform.eulerAngles.z, 2);
+            // It turns with the rope either way.
+            Rotatable turn = rope.GetComponent<Rotatable>(), tilt = scene.VineSeat.GetComponent<Rotatable>();
+            float least = 0f;
+            for (int i = 0; i < 60; i++)
+            {
+                Host.Step();
+                least = Mathf.Min(least, turn.GlobalDegrees);
+                Assert.Equal(turn.GlobalDegrees, tilt.GlobalDegrees, 2);
+            }
+            Assert.True(least < -1f);
+            // Put on another dock, it rides that one when it moves.
+            var other = SceneKit.Make("Other", rope.Transform.parent, 3f, 0f);
+            var otherDock = other.Add<BezierDock>("m_BezierRenderer", other.Add<DravoVik.Bezier.BezierRenderer>("m_End", new Vector2(1f, 0f)));
+            scene.VineSeat.GetComponent<BezierAnchor>().Dock = otherDock;
+            otherDock.UpdateDock();
+            Near(other.transform.TransformPoint(otherDock.GetBezierPoint(0.5f)), scene.VineSeat.transform.position);
 
             var hat = scene.Parrot.transform.Find("Hat");
             var head = scene.Parrot.transform.Find("Head").GetComponent<Rotatable>();

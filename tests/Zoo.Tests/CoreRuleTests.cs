@@ -323,6 +323,13 @@ namespace Zoo.Tests
             Near(point, projector.InverseProjectPoint(projector.ProjectPoint(point, 1f), 1f));
             // Depths at or past the focal point are held to a ratio of 1000.
             Near(new Vector2(1000f, 0f), projector.ProjectPoint(Vector2.right, -2f), 0.01f);
+
+            // A part moved out from its layer to the root is placed by the next pass where it was.
+            var inner = SceneKit.Make("Inner", far).Add<ParallaxTransform>("m_LocalParallaxPosition", new Vector2(1f, 0f),
+                "m_LocalParallaxDepth", 1f).transform;
+            inner.SetParent(root.transform);
+            projector.ParallaxPosition = Vector2.zero;
+            Near(projector.ProjectPoint(new Vector2(5f, 1f), 2f), inner.position);
         }
 
         [Fact]

@@ -236,9 +236,9 @@ namespace Zoo.Tests
             Assert.Equal("FaceReaction", Brain());
             WaitIdle();
             m_Scene.Attacher.GetComponentInParent<Staging>().StartReactors();
-            Host.Step(45);
+            Host.Step(58);
             Assert.Equal("Idle", Brain());
-            Host.Step(10);
+            Host.Step(4);
             Assert.Equal("FaceReaction", Brain());
         }
 

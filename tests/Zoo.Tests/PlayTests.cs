@@ -34,6 +34,15 @@ namespace Zoo.Tests
         [Fact]
         public void AGrabbedPieceLeavesTheGroundAndFollowsTheFinger()
         {
+            // Not while the ground's detaching is off.
+            var detach = m_Scene.Ground.GetComponent<DetachOnGrab>();
+            detach.enabled = false;
+            Touch("down 0", -2f, -2.5f);
+            Touch("move 0", 1f, 0.5f, 20);
+            Touch("up 0");
+            Assert.Same(m_Scene.Ground, m_Giraffe.Socketable.Socket);
+            detach.enabled = true;
+
             Touch("down 0", -2f, -2.5f);
             Touch("move 0", 1f, 0.5f, 20);
             Host.Step(20);

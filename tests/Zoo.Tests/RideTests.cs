@@ -222,6 +222,25 @@ namespace Zoo.Tests
             Assert.Equal(2f, m_Scene.Cloud.Moveable.LocalPosition.x, 3);
             Assert.Equal(0.4f, m_Scene.Cloud.Moveable.LocalPosition.y, 2);
             Assert.True(bend > 0.1f);
+
+            // A finger on the cloud and one on its rider: the cloud aims at the average of their
+            // moves, half of the one that moved, and never past it.
+            Carry(m_Scene.Lemur, m_Scene.CloudSeat);
+            Host.Step(30);
+            Vector2 cloud = Local(m_Scene.Cloud), lemur = Local(m_Scene.Lemur);
+            Transform target = m_Scene.Cloud.transform.parent.Find("Target");
+            Touch("down 1", cloud.x - 0.8f, cloud.y);
+            Touch("down 2", lemur.x, lemur.y + 0.4f);
+            Touch("move 1", cloud.x - 2.3f, cloud.y);
+            float least = 2f;
+            for (int i = 0; i < 30; i++)
+            {
+                Host.Step();
+                least = Mathf.Min(least, target.localPosition.x);
+            }
+            Assert.Equal(1.25f, target.localPosition.x, 2);
+            Assert.True(least > 1.24f, "the cloud aimed at " + least);
+            Assert.Same(m_Scene.CloudSeat, m_Scene.Lemur.Socketable.Socket);
         }
 
         [Fact]
@@ -242,7 +261,18 @@ namespace Zoo.Tests
             // The lift of 0.2 x the gap holds the weight of 0.1 x 0.5 a quarter below the top.
             Assert.Equal(0.15f, m_Scene.Cloud.Moveable.LocalPosition.y, 1);
 
+            // Pulled off, it leaves the cloud, but not while the seat's plucking is off.
             Vector2 lemur = Local(m_Scene.Lemur);
+            var pluck = m_Scene.CloudSeat.GetComponent<DravoVik.Sockets.DetachOnPluck>();
+            pluck.enabled = false;
+            Touch("down 1", lemur.x, lemur.y + 0.3f);
+            Touch("move 1", lemur.x + 1f, -3f, 20);
+            Touch("up 1");
+            Assert.Same(m_Scene.CloudSeat, m_Scene.Lemur.Socketable.Socket);
+            pluck.enabled = true;
+            Host.Step(80);
+
+            lemur = Local(m_Scene.Lemur);
             Touch("down 1", lemur.x, lemur.y + 0.3f);
             Touch("move 1", lemur.x + 1f, -3f, 20);
             Touch("up 1");

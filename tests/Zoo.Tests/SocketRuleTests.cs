@@ -390,7 +390,8 @@ namespace Zoo.Tests
             Assert.Same(low.GetComponent<Socket>(), manager.FindAcceptingSocket(a));
             high.enabled = true;
 
-            // Both drivers, of equal priority, run before the delayed call, which runs once.
+            // Both drivers, of equal priority, run before the delayed call, which runs once; one it
+            // adds runs on the next update.
             low.GetComponent<Socket>().Attach(a);
             high.GetComponent<Socket>().Attach(b);
             var seen = new List<string>();
@@ -400,8 +401,10 @@ namespace Zoo.Tests
                 manager.DelayCall += () => seen.Add("late");
             };
             manager.UpdateDrivers();
-            manager.UpdateDrivers();
             Assert.Equal(new[] { "2 -2" }, seen);
+            manager.UpdateDrivers();
+            manager.UpdateDrivers();
+            Assert.Equal(new[] { "2 -2", "late" }, seen);
         }
     }
 }

@@ -364,6 +364,31 @@ namespace Zoo.Tests
             Touch("move 1", At(32f, 3.5f), 5);
             TouchScript.Run("up 1");
             Assert.Equal(TimeState.Day, TimeStateManager.Instance.TimeState);
+
+            // Put away and back in the middle of nightfall, each still follows the next change.
+            Touch("tap", At(33f, 3.5f));
+            Host.Step(5);
+            var listeners = new Component[] { m_Scene.SkyTint, m_Scene.Stars, m_Scene.MoonDisc, m_Scene.Peacock };
+            foreach (var listener in listeners) listener.gameObject.SetActive(false);
+            foreach (var listener in listeners) listener.gameObject.SetActive(true);
+            Touch("tap", At(23f, 3.5f));
+            Host.Step(100);
+            m_Scene.SkyTint.GetComponent<MeshRenderer>().GetPropertyBlock(block);
+            Assert.Equal(1f, block.GetColor(Shader.PropertyToID("_Color")).r, 3);
+            Assert.Equal(0f, m_Scene.Stars.sharedMaterial.color.a);
+            Assert.Equal(At(29f, -6f), m_Scene.MoonDisc.Position);
+            Assert.Equal(0f, m_Scene.Snore.Volume, 2);
+
+            // A mover with no place for the first time it hears waits for a time it has one for.
+            var disc = SceneKit.Make("Disc", m_Scene.World, 29f, 0f).Add<Moveable>();
+            var risen = SceneKit.Make("DiscRisen", m_Scene.World, 29f, 2f).transform;
+            disc.gameObject.Add<TimeStateMover>("Moveable", disc, "Response", 0.05f, "Damping", 0.8f, "Targets",
+                new List<TimeStateMoveTarget> { new TimeStateMoveTarget { TimeState = TimeState.Night, TargetTransform = risen } });
+            TimeStateManager.Instance.SetTime(TimeState.Day);
+            Host.Step(5);
+            TimeStateManager.Instance.SetTime(TimeState.Night);
+            Host.Step(100);
+            Assert.Equal((Vector2)risen.position, disc.Position);
         }
     }
 }

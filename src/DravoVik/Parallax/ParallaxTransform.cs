@@ -415,7 +415,8 @@ namespace DravoVik.Parallax
 
 		private void ApplyChildParallaxPositions ()
 		{
-			foreach (ParallaxTransform child in ParallaxChildren)
+			// A copy, because a child that finds a new parent leaves this set and joins another.
+			foreach (ParallaxTransform child in new List<ParallaxTransform> (ParallaxChildren))
 			{
 				child.ApplyParallaxPosition ();
 			}
@@ -424,7 +425,7 @@ namespace DravoVik.Parallax
 
 		private void RefreshChildParallaxPositions ()
 		{
-			foreach (ParallaxTransform child in ParallaxChildren)
+			foreach (ParallaxTransform child in new List<ParallaxTransform> (ParallaxChildren))
 			{
 				child.RefreshParallaxPosition ();
 			}

@@ -46,9 +46,9 @@ namespace DravoVik.Rigs
                 if (Rotatable)
                 {
                     float rotation = Mathf.Atan2(tangent.y, tangent.x) * RotationAmount * Mathf.Rad2Deg;
-                    // The result's sign follows RotationAmount alone. With an angle of -30 and a
-                    // RotationAmount of 0.5, the rotation is 15.
-                    Rotatable.GlobalDegrees = Mathf.Abs(rotation) * Mathf.Sign(RotationAmount);
+                    // The tangent's angle, scaled by RotationAmount. With an angle of -30 and a
+                    // RotationAmount of 0.5, the rotation is -15.
+                    Rotatable.GlobalDegrees = rotation;
                 }
             }
 
@@ -69,7 +69,13 @@ namespace DravoVik.Rigs
             }
             set
             {
+                // The old dock is dropped before the swap, so it no longer moves this anchor.
+                UnsubscribeFromDock(m_Dock);
                 m_Dock = value;
+                if (enabled && gameObject.activeInHierarchy)
+                {
+                    SubscribeToDock(m_Dock);
+                }
             }
         }
 

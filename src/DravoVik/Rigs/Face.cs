@@ -39,16 +39,16 @@ namespace DravoVik.Rigs
 			{
 				if (!skipAudio)
 				{
-					// Audio gives a randomly picked voiceover on each read, so this clip check and
-					// the clip that plays can come from different entries. The volume may come
-					// from yet another.
-					if (expression.Audio.AudioClip)
+					// Audio gives a randomly picked voiceover on each read, so it is read once and
+					// the clip check, the clip and its volume all come from that entry.
+					var audio = expression.Audio;
+					if (audio.AudioClip)
 					{
-						var player = CalterelAudio.AudioManager.Instance.Play(expression.Audio.AudioClip);
+						var player = CalterelAudio.AudioManager.Instance.Play(audio.AudioClip);
 
 						if (player)
 						{
-							player.Volume = expression.Audio.Volume;
+							player.Volume = audio.Volume;
 						}
 					}
 				}

@@ -45,8 +45,8 @@ namespace DravoVik.Sockets
 		#region MonoBehaviour
 
 		/// <summary>
-		/// Grab actions are added to a piece only while it is attached to this socket and removed
-		/// again on detach.
+		/// Grab actions are added to a piece only while it is attached to this socket and this
+		/// control is enabled, and removed again on detach or disable.
 		/// </summary>
 		private void OnEnable ()
 		{
@@ -97,6 +97,9 @@ namespace DravoVik.Sockets
 			if (socket) {
 				socket.OnDidAttach += OnAttach;
 				socket.OnDidDetach += OnDetach;
+				foreach (ISocketable piece in socket.GetContents()) {
+					OnAttach(socket, piece);
+				}
 			}
 		}
 
@@ -105,6 +108,9 @@ namespace DravoVik.Sockets
 			if (socket) {
 				socket.OnDidAttach -= OnAttach;
 				socket.OnDidDetach -= OnDetach;
+				foreach (ISocketable piece in socket.GetContents()) {
+					OnDetach(socket, piece);
+				}
 			}
 		}
 

@@ -113,6 +113,9 @@ namespace DravoVik.Sockets
 			if (socket) {
 				socket.OnDidAttach += OnAttachPiece;
 				socket.OnDidDetach += OnDetachPiece;
+				foreach (ISocketable piece in socket.GetContents()) {
+					OnAttachPiece(socket, piece);
+				}
 			}
 		}
 
@@ -121,6 +124,9 @@ namespace DravoVik.Sockets
 			if (socket) {
 				socket.OnDidAttach -= OnAttachPiece;
 				socket.OnDidDetach -= OnDetachPiece;
+				foreach (ISocketable piece in socket.GetContents()) {
+					OnDetachPiece(socket, piece);
+				}
 			}
 		}
 

@@ -80,8 +80,8 @@ namespace DravoVik.Sockets
         public void UpdateDrivers()
         {
             DriverRegistry.Update();
-            // Delayed calls run after every driver has updated. The handler list is then cleared,
-            // so each subscriber fires once per subscription.
+            // Delayed calls run after every driver has updated. The handler list is cleared as they
+            // run, so each subscriber fires once per subscription.
             EnvokeDelayCall();
         }
 
@@ -212,10 +212,11 @@ namespace DravoVik.Sockets
         {
             if (DelayCall != null)
             {
-                DelayCall();
-                // The list is cleared after invoking, so a handler that subscribes during the call
-                // is dropped, not run.
+                // The list is cleared before invoking, so a handler that subscribes during the call
+                // runs on the next update.
+                Action delayCall = DelayCall;
                 DelayCall = null;
+                delayCall();
             }
         }
     }

@@ -78,10 +78,9 @@ namespace DravoVik.Stagings {
       if (!trigger) yield break;
 
       float time = 0f;
-      // Counts with the fixed step while yielding per frame, so real wait time depends on frame
-      // rate versus physics step.
+      // Counts each frame's time while yielding per frame, so the wait is m_Delay seconds.
       while (time <= m_Delay) {
-        time += UnityEngine.Time.fixedDeltaTime;
+        time += UnityEngine.Time.deltaTime;
         yield return null;
       }
 

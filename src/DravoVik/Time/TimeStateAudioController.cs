@@ -52,6 +52,11 @@ namespace DravoVik.Time {
 
     private void OnDisable() {
       TimeStateManager.Instance.Remove(this);
+      // Deactivating stops a running fade, so the handler it would re-add is put back here.
+      if (!gameObject.activeInHierarchy) {
+        OnTimeChanged -= FadeVolume;
+        OnTimeChanged += FadeVolume;
+      }
     }
 
     public void TimeStateChanged(TimeState timeState) {

@@ -33,6 +33,11 @@ namespace DravoVik.Time {
 
     private void OnDisable() {
       TimeStateManager.Instance.Remove(this);
+      // Deactivating stops a running fade, so the handler it would re-add is put back here.
+      if (!gameObject.activeInHierarchy) {
+        OnTimeChanged -= Fade;
+        OnTimeChanged += Fade;
+      }
     }
 
     public void TimeStateChanged(TimeState timeState) {

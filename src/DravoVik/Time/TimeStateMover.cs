@@ -38,17 +38,23 @@ namespace DravoVik.Time {
 
     private void OnDisable() {
       TimeStateManager.Instance.Remove(this);
+      // Deactivating stops a running move, so the handler it would re-add is put back here.
+      if (!gameObject.activeInHierarchy) {
+        OnTimeChanged -= MoveTowardsTarget;
+        OnTimeChanged += MoveTowardsTarget;
+      }
     }
 
     public void TimeStateChanged(TimeState timeState) {
-      // Last matching entry wins; with no match the previous target, possibly null, is kept.
+      // Last matching entry wins; with no match the previous target, possibly null, is kept, and
+      // with none yet there is nothing to move to.
       foreach (TimeStateMoveTarget target in Targets) {
         if (target.TimeState == timeState) {
           MoveTarget = target;
         }
       }
 
-      if (OnTimeChanged != null) OnTimeChanged();
+      if (OnTimeChanged != null && MoveTarget != null) OnTimeChanged();
     }
 
     private void MoveTowardsTarget() {

@@ -121,6 +121,9 @@ namespace DravoVik.Rigs.Behaviours
                     m_Behaviour = behaviour as MonoBehaviour;
                     behaviour.Activate();
                 }
+            } else {
+                // No behaviour: the one left is not updated any more.
+                m_Behaviour = null;
             }
         }
 

@@ -101,7 +101,7 @@ namespace DravoVik.Rigs.Behaviours
             if (LookBehaviour != null) {
                 LookBehaviour.Target = target;
                 // The look state is set even when unassigned, which hands a null behaviour to the
-                // driver and leaves the current one running.
+                // driver and stops the current one.
                 BehaviourDriver.Behaviour = LookState;
             }
         }

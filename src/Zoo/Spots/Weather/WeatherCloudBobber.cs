@@ -41,7 +41,7 @@ namespace Zoo.Spots.Weather {
       Vector2 position = m_Amp * Mathf.Sin(angle) * Vector2.up;
       // Velocity is set to close the whole gap in one step, so the local position follows the sine
       // exactly.
-      Moveable.Velocity = position - Moveable.LocalPosition;
+      Moveable.LocalVelocity = position - Moveable.LocalPosition;
       Moveable.ApplyVelocity();
     }
   }

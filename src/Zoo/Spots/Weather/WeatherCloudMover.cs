@@ -204,8 +204,9 @@ public class WeatherCloudMover : MonoBehaviour {
     if( IsGrabbed ) {
       Vector2 averagePosition = Target.LocalPosition;
       foreach( Grabbable grabbable in ActiveGrabbables.Keys ) {
-        // Each touch adds how far it moved from its grab offset; the moves are added together.
-        averagePosition += grabbable.TouchPosition - (Vector2) Target.Position - ActiveGrabbables[grabbable]; // average difference
+        // Each touch adds its share of how far it moved from its grab offset, so the moves are
+        // averaged.
+        averagePosition += (grabbable.TouchPosition - (Vector2) Target.Position - ActiveGrabbables[grabbable]) / ActiveGrabbables.Count; // average difference
       }
       // Assigning rather than adding discards gravity and lift while the cloud is held.
       Target.LocalVelocity = ClampedTargetPosition(averagePosition) - (Vector2) Target.LocalPosition;

@@ -99,8 +99,8 @@ namespace DravoVik.Core
                 // Displacement is arc length. For example, 30° off rest at length 2 gives about
                 // 1.05.
                 float displacement = CalculateDisplacement(angle, restAngle, rotatable.Length);
-                Vector2 gravity = stiffness * displacement * Rotatable.CalculateTangentVector(rotatable.RadialVector.normalized);
-                rotatable.LinearVelocity -= gravity / rotatable.Mass;
+                Vector2 force = stiffness * displacement * Rotatable.CalculateTangentVector(rotatable.RadialVector.normalized);
+                rotatable.LinearVelocity -= force / rotatable.Mass;
             }
         }
 

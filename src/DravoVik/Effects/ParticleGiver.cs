@@ -96,15 +96,15 @@ namespace DravoVik.Effects
       // Kept inactive until its fields are set, so OnEnable sees m_Socketable and subscribes.
       emitter.SetActive(false);
 
-      ParallaxParticles temp = emitter.AddComponent<ParallaxParticles>();
-      temp.ParticleSystem = this.ParallaxParticles.ParticleSystem;
-      temp.DefaultParallaxSpace = this.ParallaxParticles.DefaultParallaxSpace;
-      temp.m_Socketable = socketable.Socketable;
+      ParallaxParticles particles = emitter.AddComponent<ParallaxParticles>();
+      particles.ParticleSystem = this.ParallaxParticles.ParticleSystem;
+      particles.DefaultParallaxSpace = this.ParallaxParticles.DefaultParallaxSpace;
+      particles.m_Socketable = socketable.Socketable;
 
       // Add throws when the key exists; the removal above ensures it does not.
-      GivenParticles.Add(socketable.Socketable, temp);
+      GivenParticles.Add(socketable.Socketable, particles);
       emitter.SetActive(true);
-      temp.Play();
+      particles.Play();
     }
   }
 }

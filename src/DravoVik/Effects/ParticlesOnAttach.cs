@@ -50,7 +50,7 @@ namespace DravoVik.Effects
       }
     }
 
-    private void OnSocketed(Socket socket, ISocketable iSocketable)
+    private void OnSocketed(Socket socket, ISocketable socketable)
     {
       // A missing m_ParallaxParticles throws whenever a trigger other than None is set.
       if (OnAttach == TriggerType.Play)
@@ -59,7 +59,7 @@ namespace DravoVik.Effects
         m_ParallaxParticles.Stop();
     }
 
-    private void OnUnsocketed(Socket socket, ISocketable iSocketable)
+    private void OnUnsocketed(Socket socket, ISocketable socketable)
     {
       if (OnDetach == TriggerType.Play)
         m_ParallaxParticles.Play();

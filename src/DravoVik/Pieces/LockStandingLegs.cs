@@ -115,9 +115,9 @@ namespace DravoVik.Pieces
         /// </summary>
         private void OnAttach(Socket socket, Socketable socketable)
         {
-            SocketSnapper anchor = SocketSnapper.FindInstance(socket);
+            SocketSnapper snapper = SocketSnapper.FindInstance(socket);
 
-            if (anchor && anchor.AnchorType == typeof(FootAnchor))
+            if (snapper && snapper.AnchorType == typeof(FootAnchor))
             {
                 Lock();
             }

@@ -66,9 +66,9 @@ namespace DravoVik.Pieces
 
         private void OnAttach(Socket socket, Socketable socketable)
         {
-            SocketSnapper anchor = SocketSnapper.FindInstance(socket);
+            SocketSnapper snapper = SocketSnapper.FindInstance(socket);
 
-            if (anchor && anchor.AnchorType == typeof(ButtAnchor))
+            if (snapper && snapper.AnchorType == typeof(ButtAnchor))
             {
                 Raise();
             }

@@ -134,10 +134,10 @@ namespace DravoVik.Pieces
 
         private void OnAttach(Socket socket, Socketable socketable)
         {
-            SocketSnapper anchor = SocketSnapper.FindInstance(socket);
+            SocketSnapper snapper = SocketSnapper.FindInstance(socket);
 
             // Only a butt anchor tilts the legs; any detach straightens them again.
-            if (anchor && anchor.AnchorType == typeof(ButtAnchor))
+            if (snapper && snapper.AnchorType == typeof(ButtAnchor))
             {
                 Tilt();
             }

@@ -28,12 +28,12 @@ namespace DravoVik.Rotation
         {
             // anchorAngle is never used.
             float anchorAngle = Rotatable.Radians;
-            Vector2 textVector = Rotatable.Position - (Vector2)Transform.position;
+            Vector2 restVector = Rotatable.Position - (Vector2)Transform.position;
 
             // Atan2 yields radians in (-π, π], and these are converted to degrees for
             // ApplySpringForce.
             float restAngle = 
-                Mathf.Atan2(textVector.y, textVector.x);
+                Mathf.Atan2(restVector.y, restVector.x);
 
             DravoVik.Core.RotationSpring.ApplyDamping(Rotatable, Damping);
 

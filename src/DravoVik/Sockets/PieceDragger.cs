@@ -227,10 +227,10 @@ namespace DravoVik.Sockets
         {
             // The push only fixes x. With boundary (0, 10), a target x of -2 gets +2 and a target
             // x of 12 gets -2; inside the range, both terms are zero.
-            Vector2 targetPositon = piece.Moveable.Position + velocity;
+            Vector2 targetPosition = piece.Moveable.Position + velocity;
 
-            float leftPush = Mathf.Max(0f, boundary.x - targetPositon.x);
-            float rightPush = Mathf.Min(boundary.y - targetPositon.x, 0f);
+            float leftPush = Mathf.Max(0f, boundary.x - targetPosition.x);
+            float rightPush = Mathf.Min(boundary.y - targetPosition.x, 0f);
 
             return velocity + (leftPush + rightPush) * Vector2.right;
         }

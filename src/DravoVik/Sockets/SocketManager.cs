@@ -82,7 +82,7 @@ namespace DravoVik.Sockets
             DriverRegistry.Update();
             // Delayed calls run after every driver has updated. The handler list is cleared as they
             // run, so each subscriber fires once per subscription.
-            EnvokeDelayCall();
+            InvokeDelayCall();
         }
 
         //
@@ -208,7 +208,7 @@ namespace DravoVik.Sockets
         }
 
 
-        void EnvokeDelayCall()
+        void InvokeDelayCall()
         {
             if (DelayCall != null)
             {

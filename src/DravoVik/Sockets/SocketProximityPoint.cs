@@ -135,14 +135,14 @@ namespace DravoVik.Sockets
 
         private void RefreshProximityMap()
         {
-            SocketProximityMap proximityMap = m_ProximityMap;
+            SocketProximityMap previousMap = m_ProximityMap;
             // The point re-registers only when the map actually changed, which avoids adding it
             // twice to the same map.
             m_ProximityMap = GetComponentInParent<SocketProximityMap>();
 
-            if (m_ProximityMap != proximityMap)
+            if (m_ProximityMap != previousMap)
             {
-                DeregisterFromMap(proximityMap);
+                DeregisterFromMap(previousMap);
                 RegisterWithMap(m_ProximityMap);
             }
         }

@@ -77,11 +77,11 @@ namespace DravoVik.Rigs.Behaviours
 			{
 				// Positive before phase 0.5 and negative after; exactly at 0.5 the sign is zero,
 				// so no torque.
-				var value = m_Amp * Mathf.Sign(0.5f - Phase);
+				var torque = m_Amp * Mathf.Sign(0.5f - Phase);
 
 				foreach (var target in Targets)
 				{
-					target.ApplyTorque(value);
+					target.ApplyTorque(torque);
 				}
 			}
 		}

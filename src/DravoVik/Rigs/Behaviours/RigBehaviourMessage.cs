@@ -22,11 +22,11 @@ namespace DravoVik.Rigs.Behaviours
         {
             // The search starts on the sender's own object and walks up, so a dispatcher on the
             // same object takes precedence. The sender must be a component.
-            var receiver = (sender as Component).GetComponentInParent<IRigBehaviourMessageDispatcher>();
+            var dispatcher = (sender as Component).GetComponentInParent<IRigBehaviourMessageDispatcher>();
 
             // Without a dispatcher above the sender, the message is silently dropped.
-            if (receiver != null) {
-                receiver.DispatchMessage(message);
+            if (dispatcher != null) {
+                dispatcher.DispatchMessage(message);
             }
         }
 

@@ -171,8 +171,8 @@ public class SpinnerDriver : MonoBehaviour, ISpotDriver {
     var falloff  = GetFalloff(p1, p2, InnerRadius, OuterRadius);
     // Scaling by the frame's delta time makes the push follow Time.timeScale and stop when it is
     // zero.
-    var velocity = angle * falloff * UnityEngine.Time.deltaTime;
-    Spindle.Rotatable.ApplyTorque(velocity);
+    var torque   = angle * falloff * UnityEngine.Time.deltaTime;
+    Spindle.Rotatable.ApplyTorque(torque);
   }
 
   /// <summary>

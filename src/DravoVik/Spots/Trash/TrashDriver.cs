@@ -253,10 +253,10 @@ namespace DravoVik.Spots.Trash
     private float CalculateTrashableDistance(ITrashable piece)
     {
       Socket outerSocket = SocketUtil.GetSocket(piece);
-      Socketable innerSocket = SocketableUtil.GetSocketable(piece);
+      Socketable socketable = SocketableUtil.GetSocketable(piece);
       // The distance is the vertical gap from the socket down to the piece's own moveable, and it
       // is used as the extra drop depth.
-      return outerSocket.Position.y - innerSocket.Moveable.Position.y;
+      return outerSocket.Position.y - socketable.Moveable.Position.y;
     }
     private ISocketable DetachNestedPiece(ITrashable trashable)
     {

@@ -143,9 +143,9 @@ namespace DravoVik.Spots.Water {
             // A piece that went under while still carrying a nested piece leaves the socket in
             // place, because ReattachNestedPiece puts that nested piece back onto it.
             if (IsSinking(socket) || IsSubmerged(Piece)) {
-                ISocketable SubmergedPiece = Piece.Socket.GetFirstContent();
+                ISocketable NestedPiece = Piece.Socket.GetFirstContent();
 
-                if (SubmergedPiece == null) {
+                if (NestedPiece == null) {
                     Destroy = true;
                 }
             } else {
@@ -200,13 +200,13 @@ namespace DravoVik.Spots.Water {
             // Trashable pieces sink and are handed to the submerged socket. Their timer and spring
             // stay on while a trashable nested piece is still riding on top.
             if (IsSinking(socket) && IsSubmerged(Piece)) {
-                ISocketable SubmergedPiece = Piece.Socket.GetFirstContent();
+                ISocketable NestedPiece = Piece.Socket.GetFirstContent();
 
-                if (!TrashableUtil.IsTrashable(SubmergedPiece)) {
+                if (!TrashableUtil.IsTrashable(NestedPiece)) {
                     RemoveTimeAttached(socket);
                 }
 
-                if (SubmergedPiece == null) {
+                if (NestedPiece == null) {
                     ResetMoveable(socket);
                     RemoveMoveable(socket);
                 }

@@ -31,7 +31,7 @@ namespace Zoo.Spots.Rides
         /// -0.2..-0.1 and y in 0.1..0.25, both scaled by 0.15, so pieces always leave leftward and
         /// upward.
         /// </summary>
-        public void Shake(Swing Swing)
+        public void Shake(Swing swing)
         {
             float a = 1;
             RotationSpring.ApplyForce(new Vector2(BendAmount * a, 0));

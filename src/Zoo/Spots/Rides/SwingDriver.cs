@@ -66,12 +66,12 @@ namespace Zoo.Spots.Rides
         /// back by the overlap h, which is 0 or below here, and reverses velocity scaled by
         /// m_BounceForce, then drops the grab so the bounce is not fought.
         /// </summary>
-        private void SwingCollision(Swing Swing)
+        private void SwingCollision(Swing swing)
         {
             if (Rotatable.AngularVelocity > 0)
                 return;
 
-            float h = Swing.CollisionPosition.x - Swing.ObstaclePosition.x;
+            float h = swing.CollisionPosition.x - swing.ObstaclePosition.x;
             float angularVelocity = Rotatable.AngularVelocity;
             Rotatable.LinearVelocity = -Vector2.right * h;
             Rotatable.ApplyVelocity();

@@ -76,9 +76,9 @@ namespace Zoo.Spots.Vet {
     private void UpdateNeedle() {
       // The needle stays at zero for the first half of travel, then sweeps across the second half.
       // Progress 0.75 gives 0.5, which is -90 degrees.
-      float needleAngle = Mathf.Clamp01((Scale.Progress - 0.5f) * 2f);
+      float needleProgress = Mathf.Clamp01((Scale.Progress - 0.5f) * 2f);
       // World angle, so the needle's reading doesn't depend on parent rotation.
-      m_Needle.Transform.eulerAngles = Vector3.forward * needleAngle * -180f;
+      m_Needle.Transform.eulerAngles = Vector3.forward * needleProgress * -180f;
     }
   }
 }

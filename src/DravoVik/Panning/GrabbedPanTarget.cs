@@ -8,8 +8,8 @@ namespace DravoVik.Panning
     // Adds the target's Moveable as a subject for the Pan Controller's tracking force.
     public class GrabbedPanTarget : MonoBehaviour
     {
-        [SerializeField] private global::DravoVik.Core.Grabbable m_Grabbable; // Trigger.
-        [SerializeField] private global::DravoVik.Core.Moveable m_Moveable; // Subject.
+        [SerializeField] private Grabbable m_Grabbable; // Trigger.
+        [SerializeField] private Moveable m_Moveable; // Subject.
 
         private PanTargetTracker m_Tracker;
 

@@ -53,14 +53,14 @@ namespace DravoVik.Panning
         {
             SubscribeToGrabbable(Grabbable);
 
-            TouchDispatcher.Instance.Add((ISingleTouchObserver)this, Priority, true);
+            TouchDispatcher.Instance.Add(this, Priority, true);
         }
 
         private void OnDisable()
         {
             UnsubscribeFromGrabbable(Grabbable);
 
-            TouchDispatcher.Instance.Remove((ISingleTouchObserver)this);
+            TouchDispatcher.Instance.Remove(this);
         }
 
         private void Update()

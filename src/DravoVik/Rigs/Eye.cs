@@ -43,8 +43,7 @@ namespace DravoVik.Rigs
 			float pupilRadius = Pupil.MeshBounds.extents.x;
 
 			// Model Y-axis (vertical) extents
-			Vector2 halfExtents;
-			halfExtents = new Vector2();
+			Vector2 halfExtents = new Vector2();
 			// Horizontal travel is the shape's half width minus the pupil radius. This is not
 			// clamped, so a pupil wider than the eye gives negative travel and a mirrored offset.
 			halfExtents.x = shapeBounds.extents.x - pupilRadius;

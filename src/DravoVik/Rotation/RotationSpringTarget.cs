@@ -26,8 +26,6 @@ namespace DravoVik.Rotation
         
         public void UpdateTarget() 
         {
-            // anchorAngle is never used.
-            float anchorAngle = Rotatable.Radians;
             Vector2 restVector = Rotatable.Position - (Vector2)Transform.position;
 
             // Atan2 yields radians in (-π, π], and these are converted to degrees for

@@ -130,7 +130,7 @@ namespace DravoVik.Sockets
 
 		private bool IsTap (Grabbable grabbable, Touch touch)
 		{
-			if ((object)grabbable.Touch != (object)touch) {
+			if (grabbable.Touch != touch) {
 				return false;
 			}
 			if (!touch.IsTap) {

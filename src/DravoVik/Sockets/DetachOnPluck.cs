@@ -135,7 +135,7 @@ namespace DravoVik.Sockets
 			// Skips the grab frame so the first distance check runs on the next frame.
 			yield return null;
 			// Stops once the piece leaves this socket or another touch takes over the grabbable.
-			while (socket == piece.Socketable.Socket && (object)touch == (object)grabbable.Touch) {
+			while (socket == piece.Socketable.Socket && touch == grabbable.Touch) {
 				Vector2 delta = grabbable.TouchPosition - grabbable.Position - grabbable.GrabOffset;
 				if(m_IsDirectional) {
 					// In directional mode only the part of the drag along the rotated axis counts.

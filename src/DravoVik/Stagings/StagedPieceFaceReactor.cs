@@ -74,7 +74,7 @@ namespace DravoVik.Stagings {
     /// </summary>
     private IEnumerator TriggerDelayedFaceReaction() {
       if (Piece == null) yield break;
-      Pieces.TriggerRigReaction trigger = TriggerRigReaction.FindInstance(Piece);
+      TriggerRigReaction trigger = TriggerRigReaction.FindInstance(Piece);
       if (!trigger) yield break;
 
       float time = 0f;

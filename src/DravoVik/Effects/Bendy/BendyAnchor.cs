@@ -142,8 +142,7 @@ namespace DravoVik.Effects.Bendy
     {
       if (m_ScaleTracking > 0f)
       {
-        var value = Vector3.Lerp(AnchorScale, Dock.Transform.localScale, m_ScaleTracking);
-        Scale = value;
+        Scale = Vector3.Lerp(AnchorScale, Dock.Transform.localScale, m_ScaleTracking);
       }
     }
 
@@ -159,8 +158,7 @@ namespace DravoVik.Effects.Bendy
       // At the dock origin, normalized is zero, so b equals a and the rotation that comes out is
       // not meaningful.
       var b = Dock.TransformPoint(localPoint + delta * localPoint.normalized);
-      var fromToRotation = Quaternion.FromToRotation(localPoint, b - a);
-      return fromToRotation;
+      return Quaternion.FromToRotation(localPoint, b - a);
     }
   }
 }

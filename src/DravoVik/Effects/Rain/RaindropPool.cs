@@ -10,7 +10,7 @@ namespace DravoVik.Effects.Rain {
         /// <summary>Hides this object</summary>
         private void Start() {
             // Deactivating here also deactivates every child object of the pool.
-            base.gameObject.SetActive(false);
+            gameObject.SetActive(false);
         }
     }
 }

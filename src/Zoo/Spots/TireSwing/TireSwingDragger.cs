@@ -135,8 +135,8 @@ namespace Zoo.Spots.TireSwing {
         foreach (Grabbable grabbable in ActiveGrabbables) {
           // Angle from the pivot to where the piece was grabbed, compared with the angle to the
           // current touch; the difference is how far the finger has turned the swing.
-          Vector2 initialVector = (Vector2)grabbable.Position + grabbable.GrabOffset - (Vector2)Target.Position;
-          Vector2 finalVector = (Vector2)grabbable.TouchPosition - (Vector2)Target.Position;
+          Vector2 initialVector = grabbable.Position + grabbable.GrabOffset - Target.Position;
+          Vector2 finalVector = grabbable.TouchPosition - Target.Position;
           degrees += CalterelUtils.MathUtil.SignedAngle(initialVector, finalVector);
         }
         Target.Degrees = ClampedAngle(degrees);

@@ -172,7 +172,7 @@ public class WeatherCloudMover : MonoBehaviour {
   void AddActiveGrabbable(Grabbable grabbable) {
     // The offset keeps the grabbed point fixed relative to the target, so the cloud does not jump
     // to the finger.
-    Vector2 offset = grabbable.TouchPosition - (Vector2) Target.Position;
+    Vector2 offset = grabbable.TouchPosition - Target.Position;
 
     if( !ActiveGrabbables.ContainsKey(grabbable) ) {
       ActiveGrabbables.Add(grabbable, offset);
@@ -206,10 +206,10 @@ public class WeatherCloudMover : MonoBehaviour {
       foreach( Grabbable grabbable in ActiveGrabbables.Keys ) {
         // Each touch adds its share of how far it moved from its grab offset, so the moves are
         // averaged.
-        averagePosition += (grabbable.TouchPosition - (Vector2) Target.Position - ActiveGrabbables[grabbable]) / ActiveGrabbables.Count; // average difference
+        averagePosition += (grabbable.TouchPosition - Target.Position - ActiveGrabbables[grabbable]) / ActiveGrabbables.Count; // average difference
       }
       // Assigning rather than adding discards gravity and lift while the cloud is held.
-      Target.LocalVelocity = ClampedTargetPosition(averagePosition) - (Vector2) Target.LocalPosition;
+      Target.LocalVelocity = ClampedTargetPosition(averagePosition) - Target.LocalPosition;
     }
   }
 

@@ -4,7 +4,7 @@ using UnityEngine.Events;
 namespace DravoVik.Core
 {    
     /// <summary>
-    /// Pendulum.cs: each step applies damping, then adds gravity as linear velocity, then
+    /// Each step applies damping, then adds gravity as linear velocity, then
     /// integrates.
     /// </summary>
     public class Pendulum : MonoBehaviour

@@ -4,7 +4,7 @@ using CalterelUtils;
 namespace DravoVik.Core
 {
     /// <summary>
-    /// RotationSpring.cs pulls a Rotatable back toward a rest angle and, after external pushes,
+    /// Pulls a Rotatable back toward a rest angle and, after external pushes,
     /// caps the energy so the swing never passes RotationLimit.
     /// </summary>
     public class RotationSpring : MonoBehaviour, IForceable, ITorqueable

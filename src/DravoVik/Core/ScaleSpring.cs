@@ -4,7 +4,7 @@ using UnityEngine.Events;
 namespace DravoVik.Core
 {    
     /// <summary>
-    /// ScaleSpring.cs is a one-dimensional spring on ScaleDistance, with damping and an energy cap
+    /// A one-dimensional spring on ScaleDistance, with damping and an energy cap
     /// derived from ScaleLimit.
     /// </summary>
     public class ScaleSpring : MonoBehaviour, IForceable

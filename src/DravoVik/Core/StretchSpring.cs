@@ -4,7 +4,7 @@ using UnityEngine.Events;
 namespace DravoVik.Core
 {    
     /// <summary>
-    /// StretchSpring.cs mirrors ScaleSpring on StretchDistance. A spring, damping and an energy cap
+    /// Mirrors ScaleSpring on StretchDistance. A spring, damping and an energy cap
     /// are derived from StretchLimit.
     /// </summary>
     public class StretchSpring : MonoBehaviour, IForceable

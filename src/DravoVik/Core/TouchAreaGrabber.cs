@@ -5,7 +5,7 @@ using Touch = PelneTra.Touch;
 namespace DravoVik.Core
 {
     /// <summary>
-    /// TouchAreaGrabber.cs turns touch events on its TouchArea into grabs and releases of a
+    /// Turns touch events on its TouchArea into grabs and releases of a
     /// Grabbable.
     /// </summary>
     [RequireComponent (typeof (TouchArea))]

@@ -5,7 +5,7 @@ using UnityEngine;
 namespace DravoVik.Eating
 {
     /// <summary>
-    /// EaterMap.cs queries eaters inside a box by passing two placeholder points as the bounds to
+    /// Queries eaters inside a box by passing two placeholder points as the bounds to
     /// GetPoints.
     /// </summary>
     public class EaterMap : ProximityPointMap <IEater>

@@ -7,7 +7,7 @@ using UnityEngine;
 namespace DravoVik.Eating 
 {
     /// <summary>
-    /// FoodSplatDriver.cs spawns pooled splats around an eater, moves them with gravity, shrinks
+    /// Spawns pooled splats around an eater, moves them with gravity, shrinks
     /// them after a hold time, returns them to the pool, and keeps them at their layer's depth.
     /// </summary>
     public class FoodSplatDriver : MonoBehaviour

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace DravoVik.Eating
 {
     /// <summary>
-    /// SplattingEatObserver.cs starts a splat burst on the child FoodSplatDriver whenever an eat
+    /// Starts a splat burst on the child FoodSplatDriver whenever an eat
     /// happens.
     /// </summary>
     public class SplattingEatObserver : MonoBehaviour, IEatObserver {

@@ -5,7 +5,7 @@ using UnityEngine;
 namespace DravoVik.Looking
 {
     /// <summary>
-    /// LookTargetMap.cs queries look targets inside a box by passing two placeholder points as the
+    /// Queries look targets inside a box by passing two placeholder points as the
     /// bounds to GetPoints.
     /// </summary>
     public class LookTargetMap : ProximityPointMap <ILookTarget>

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace DravoVik.Rotation
 {
     /// <summary>
-    /// RotationSpringTarget.cs springs the Rotatable toward the direction pointing from this
+    /// Springs the Rotatable toward the direction pointing from this
     /// transform to the Rotatable's position.
     /// </summary>
     public class RotationSpringTarget : MonoBehaviour

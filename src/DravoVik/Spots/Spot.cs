@@ -15,12 +15,10 @@ public class Spot : MonoBehaviour {
   private Socket[] m_Sockets;
 
   /// <summary>
-  /// All sockets in direct child transforms.
+  /// All sockets on this object and below it at any depth, found on first use and cached.
   /// </summary>
   protected Socket[] Sockets {
     get {
-      // Despite its summary, this collects sockets at every depth, including on this object
-      // itself, and caches them after the first call.
       m_Sockets = m_Sockets ?? GetComponentsInChildren<Socket>();
       return m_Sockets;
     }

@@ -8,7 +8,7 @@ public class SpotMessageRouterUtil {
   #region SpotMessageRouter
 
   public static SpotMessageRouter GetRouter(object item) {
-    // Returns null for objects that do not implement ISpotMessageReceiver's router interface,
+    // Returns null for objects that do not implement ISpotMessageRouter,
     // including null.
     return (item is ISpotMessageRouter) ? (item as ISpotMessageRouter).SpotMessageRouter : null;
   }

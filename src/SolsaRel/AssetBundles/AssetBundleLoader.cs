@@ -46,7 +46,7 @@ namespace SolsaRel.AssetBundles
         }
 
         /// <summary>
-        /// Static and does not touch Instance.
+        /// A new request for the named bundle; requests for the same bundle share one reference.
         /// </summary>
         static public AssetBundleLoaderRequest LoadAsync(string assetBundleName)
         {

@@ -6,7 +6,7 @@ using DravoVik.Pieces;
 namespace Zoo.Pieces
 {
     /// <summary>
-    /// Piece for the gator; UpdateGator has an empty body.
+    /// Piece for the gator.
     /// </summary>
     public class GatorDriver : Piece
     {

@@ -263,8 +263,8 @@ namespace DravoVik.Spots.Trash
       // Detach nested pieces
       Socket socket = SocketUtil.GetSocket(trashable);
       ISocketable nestedPiece = socket.GetFirstContent();
-      // This reads the first content again rather than reusing nestedPiece; on a socket with
-      // nothing in it, what it returns is up to Socket.
+      // This reads the first content again rather than reusing nestedPiece; on an empty socket
+      // that is null, and Detach ignores it.
       socket.Detach(socket.GetFirstContent());
 
       // Effects

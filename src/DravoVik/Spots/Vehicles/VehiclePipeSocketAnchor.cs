@@ -5,14 +5,14 @@ using DravoVik.Utils.PropertyAttributes;
 
 namespace DravoVik.Spots.Vehicles
 {
+  /// <summary>
+  /// Pins the pipe to a point stored relative to the dock, letting it rise above that point but
+  /// pulling it back down under a constant fall each step.
+  /// </summary>
   [RequireComponent(typeof(Moveable))]
   public class VehiclePipeSocketAnchor : MonoBehaviour
   {
     #region Editor Spectacle
-    /// <summary>
-    /// Pins the pipe to a point stored relative to the dock, letting it rise above that point but
-    /// pulling it back down under a constant fall each step.
-    /// </summary>
     [Implements(typeof(MonoBehaviour), typeof(IDock))]
     [SerializeField]
     private MonoBehaviour m_Dock;

@@ -52,7 +52,7 @@ namespace Zoo.Spots.Rides
         }
         
         /// <summary>
-        /// Thin wrapper kept so every swing sound goes through AudioUtil.
+        /// Plays every swing sound through AudioUtil.
         /// </summary>
         private void PlayAudio(GameObject audio)
         {
